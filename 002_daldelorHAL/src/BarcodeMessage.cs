@@ -1,0 +1,8 @@
+namespace daldelor.HAL
+{
+    /// <summary>
+    /// handles a barcode
+    /// </summary>
+    /// <param name="barcode"></param>
+    public delegate void BarcodeMessage(Barcode barcode);
+}

@@ -1,0 +1,16 @@
+namespace daldelor.HAL
+{
+    /// <summary>
+    /// These values are numbered on purpose; TagInfo.IsValid relies on them.
+    /// </summary>
+    public enum ChipType
+    {
+        Unknown     = 0,
+        MTCOS       = 1,
+        Mifare_UL   = 2,
+        Mifare_1K   = 3,
+        Mifare_4K   = 4,
+        Mifare_DesFire = 5,
+        NTAG        = 6
+    }
+}

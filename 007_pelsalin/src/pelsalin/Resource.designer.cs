@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+namespace pelsalin
+{
+	
+	
+	/// <summary>
+	///  A class that manages access to all application resources in the assembly. 
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+	public partial class Resource
+	{
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
+#pragma warning restore 1591
