@@ -4,32 +4,6 @@ using daldelor.Logging;
 namespace daldelor.HAL
 {
 	/// <summary>
-	/// Specifies display backlight brightness options for the screen.
-	/// </summary>
-	public enum BACKLIGHT_BRIGHTNESS
-	{
-		/// <summary>
-		/// Invalid/unknown value
-		/// </summary>
-		UNKNOWN = -1,
-
-		/// <summary>
-		/// 20% brightness
-		/// </summary>
-		PC_20 = 0,
-
-		/// <summary>
-		/// 40% brightness
-		/// </summary>
-		PC_40 = 1,
-
-		/// <summary>
-		/// 80% brightness
-		/// </summary>
-		PC_80 = 2
-	}
-
-	/// <summary>
 	/// Specifies suspend timeout options when on battery power.
 	/// </summary>
 	public enum SUSPEND_TIMEOUT_BATTERY

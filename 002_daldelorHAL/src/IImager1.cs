@@ -3,10 +3,6 @@ using daldelor.Logging;
 namespace daldelor.HAL
 {
 	/// <summary>
-	/// Barcode Message.
-	/// </summary>
-	public delegate void BarcodeMessage(string msg);
-	/// <summary>
 	/// Scanner Message.
 	/// </summary>
 	public delegate void ScannerMessage(string msg);

@@ -11,7 +11,7 @@ namespace daldelor.Logging
         {
             if(Debugger.IsAttached)
             {
-
+                Debugger.Log((int)logLevel, callsite, new LogEventArgs(logLevel, message, callsite).ToString() + "\n");
             }
         }
 

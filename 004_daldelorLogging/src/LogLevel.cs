@@ -27,6 +27,19 @@ namespace daldelor.Logging
         UncaughtThreadException = 254,
 
         /// <summary>Level UncaughtException </summary>
-        UncaughtException = 255
+        UncaughtException = 255,
+
+        /// <summary> Aliases of the levels above, by meaning. </summary>
+        dbg4 = Debug,
+        inf2 = Info,
+        Information = Info,
+        Informational = Info,
+        Warn = Warning,
+        Exception = Error,
+        Fatal = FatalError,
+        Critical = FatalError,
+
+        /// <summary> Highest level code may use; the uncaught levels are above it. </summary>
+        MaxCoding = FatalError
     }
 }

@@ -4,7 +4,7 @@ using daldelor.Logging;
 
 namespace Paycard
 {
-	public enum Cardtype { None,MifareClassic,DesFire,NTAG }
+	public enum Cardtype { None,MifareClassic,DesFire,NTAG,DesFireVirtualCard,Desfire=DesFire }
 
 	public enum Currencies
 	{
@@ -12,6 +12,40 @@ namespace Paycard
 	}
 
 	public enum PaycardChangesTypes { FoundCard,LostCard }
+
+	public class PaycardChangedEventArgs : EventArgs
+	{
+		public PaycardChangedEventArgs(PaycardChangesTypes changeType, PcModel paycard)
+		{
+			ChangeType = changeType;
+			Paycard = paycard;
+		}
+		public PaycardChangesTypes ChangeType { get; private set; }
+		public PcModel Paycard { get; private set; }
+	}
+
+	public static class PaycardGlobals
+	{
+		/// <summary>
+		/// Logger of the paycard library; null logs nothing.
+		/// </summary>
+		public static ILogger Logger { get; set; }
+
+		/// <summary>
+		/// Compares two arrays by content; two nulls are equal, null and an array are not.
+		/// </summary>
+		public static bool CompareArrays(byte[] a, byte[] b)
+		{
+			if (a == null || b == null)
+				return a == b;
+			if (a.Length != b.Length)
+				return false;
+			for (int i = 0; i < a.Length; i++)
+				if (a[i] != b[i])
+					return false;
+			return true;
+		}
+	}
 
 	public delegate void PaycardChangedEventHandler(object sender,PaycardChangedEventArgs e);
 

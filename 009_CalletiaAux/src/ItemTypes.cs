@@ -55,6 +55,7 @@ namespace Calletia.Aux
 		#region member vars
 
         private T _item;
+        private int _index;
     
         #endregion member vars
 
@@ -67,6 +68,13 @@ namespace Calletia.Aux
         {
     		get { return _item; }
         }
+        /// <summary>
+        /// Gets the index the item was inserted at.
+        /// </summary>
+        public int Index
+        {
+            get { return _index; }
+        }
         #endregion accessors
 
 		/// <summary>
@@ -76,6 +84,11 @@ namespace Calletia.Aux
 		public ItemInsertedEventArgs(T item)
         {
 			this._item = item;
+		}
+
+		public ItemInsertedEventArgs(int index, T item) : this(item)
+        {
+			this._index = index;
 		}
 	}
 

@@ -6,28 +6,6 @@ namespace Calletia.Aux
 {
     
 
-    public class ItemInsertedEventArgs<T>
-    {
-        public int Index;
-        public T Item;
-
-        public ItemInsertedEventArgs(int index, T item)
-        {
-            Index = index;
-            Item = item;
-        }
-    }
-
-    public class ItemRemovedEventArgs
-    {
-        public int Index;
-
-        public ItemRemovedEventArgs(int index)
-        {
-            Index = index;
-        }
-    }
-
     /// <summary>
     /// A Collection&lt;T&gt; that raises an event after each insert, remove, replace or clear.
     /// Handlers see the list already changed.

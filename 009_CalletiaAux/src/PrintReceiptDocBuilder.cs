@@ -509,11 +509,11 @@ namespace Calletia.Aux
                 {
                     var tmpWord = word;
 
-                    // Words longer than CurrentCharsPerLine, not maxCharsPerLine, are cut into
-                    // chunks of that length, and each chunk is placed like a word.
-                    while (tmpWord.Length > CurrentCharsPerLine)
+                    // Words longer than maxCharsPerLine are cut into chunks of that length,
+                    // and each chunk is placed like a word.
+                    while (tmpWord.Length > maxCharsPerLine)
                     {
-                        var backup = tmpWord.Substring(0, CurrentCharsPerLine);
+                        var backup = tmpWord.Substring(0, maxCharsPerLine);
 
                         c = NewMethod(maxCharsPerLine, line, c, backup);
                         tmpWord = tmpWord.Substring(backup.Length);

@@ -1,5 +1,5 @@
 using System;
-using Calletia.Aux.EscPos;
+using static Calletia.Aux.EscPos;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -197,10 +197,11 @@ namespace Calletia.Aux
                             case CMD_CUT:
                             case CMD_ENDPRINT:
                                 // With a cutter this writes four line feeds and then GS V 1 for a
-                                // partial cut; without one, only the four line feeds.
+                                // partial cut; without one, only the four line feeds. Either way
+                                // the closing feed below is not added again.
+                                dropcutCommand = true;
                                 if (UsePaperCutter)
                                 {
-                                    dropcutCommand = true;
                                     //feed cut partial
                                     tmpData = new byte[] { LF, LF, LF, LF, GS, (byte)'V', 0x01 };
                                 } else
