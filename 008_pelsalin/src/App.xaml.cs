@@ -1,5 +1,3 @@
-using pelsalin.Controls;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
@@ -42,7 +40,7 @@ namespace pelsalin
                 // on.
                 if (n != null && n.Count > 0)
                 {
-                    DependencyService.Resolve<BaseView.IHelper>().ShowDialog("Anwendung wird beendet", "Bitte stimmen sie den benötigten Berechtigungen zu, um die App verwenden zu können.", null, Properties.Resources.btn_OK, (bool result) =>
+                    DependencyService.Resolve<BaseView.IHelper>().ShowDialog("Anwendung wird beendet", "Bitte stimmen sie den benötigten Berechtigungen zu, um die App verwenden zu können.", null, pelsalin.Properties.Resources.btn_OK, (bool result) =>
                     {
                         // Settings open before the app closes so the user can grant the
                         // permissions; the dialog result is ignored.

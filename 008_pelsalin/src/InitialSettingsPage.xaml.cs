@@ -1,5 +1,3 @@
-using profi.Resources;
-using calletia.aux;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

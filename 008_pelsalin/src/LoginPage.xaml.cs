@@ -1,7 +1,3 @@
-using profiShop.Contract;
-
-using Calletia.Tools;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using daldelor;
-using calletia.ams;
 
 namespace pelsalin
 {

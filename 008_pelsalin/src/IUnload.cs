@@ -1,0 +1,9 @@
+namespace pelsalin
+{
+    /// <summary>
+    /// UnloadPage
+    /// </summary>
+    public interface IUnload : IBaseController
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace pelsalin
+{
+    /// <summary>
+    /// StartUpPage
+    /// </summary>
+    public interface IStartUp : IBaseController
+    {
+        IUiCommand ExitUiCmd { get; }
+    }
+}
