@@ -32,18 +32,18 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void FileLoggerRotatesFullFilesAndDropsTheOldest()
+        public void FileLoggerRotatesFullFilesDropsTheOldestAndRefusesWritesAfterDispose()
         {
-            using (var log = new FileLogger(Path.Combine(_dir, "log_{0}.txt"), 150, 3))
-            {
-                for (int i = 1; i <= 5; i++)
-                    log.Write(LogLevel.Info, "entry" + i + new string('x', 80));
-            }
+            var log = new FileLogger(Path.Combine(_dir, "log_{0}.txt"), 150, 3);
+            for (int i = 1; i <= 5; i++)
+                log.Write(LogLevel.Info, "entry" + i + new string('x', 80));
+            log.Dispose();
 
             Assert.Contains("entry5", File.ReadAllText(File0));
             Assert.Contains("entry4", File.ReadAllText(Path.Combine(_dir, "log_1.txt")));
             Assert.Contains("entry3", File.ReadAllText(Path.Combine(_dir, "log_2.txt")));
             Assert.False(File.Exists(Path.Combine(_dir, "log_3.txt")));
+            Assert.Throws<ObjectDisposedException>(() => log.Write(LogLevel.Info, "late"));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void MatchingHashIsValidAndTamperedCreditIsSuspectedScam()
+        public void MatchingHashIsValidTamperedCreditIsSuspectedScamUnknownDataVersionIsNot()
         {
             var good = Card();
             var tampered = Card();
@@ -35,6 +35,11 @@ namespace Libraries.Tests
             Assert.False(tampered.IsValid);
             Assert.True(tampered.SuspectedScam);
             Assert.Equal(LocalValidationResults.ContentError, tampered.LocalValidationResult);
+
+            var future = Card();
+            future.DataVersion = 6;
+            Assert.False(future.IsValid);
+            Assert.False(future.SuspectedScam);
         }
 
         [Fact]
