@@ -27,7 +27,7 @@ namespace Paycard
 	public static class PaycardGlobals
 	{
 		/// <summary>
-		/// Logger of the paycard library; null logs nothing.
+		/// Logger of the paycard library.
 		/// </summary>
 		public static ILogger Logger { get; set; }
 
