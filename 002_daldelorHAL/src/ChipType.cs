@@ -11,6 +11,10 @@ namespace daldelor.HAL
         Mifare_1K   = 3,
         Mifare_4K   = 4,
         Mifare_DesFire = 5,
-        NTAG        = 6
+        NTAG        = 6,
+        MifareClassic1k = Mifare_1K,
+        MifareClassic2k = 7,
+        MifareDesfireEV1 = Mifare_DesFire,
+        MifareUltralight = Mifare_UL
     }
 }

@@ -46,7 +46,37 @@ namespace daldelor.HAL
 		/// <summary>
 		/// Something about security, e.g. login or session
 		/// </summary>
-		InvalidAction
+		InvalidAction,
+
+		/// <summary>
+		/// Operation successful.
+		/// </summary>
+		OperationSucceeded,
+
+		/// <summary>
+		/// No tag on the reader, or not of the kind the operation needs.
+		/// </summary>
+		OperationFailedNoTag,
+
+		/// <summary>
+		/// The tag did not answer as expected.
+		/// </summary>
+		OperationFailedIOError,
+
+		/// <summary>
+		/// The tag refused the key or password.
+		/// </summary>
+		OperationFailedAuthenticate,
+
+		/// <summary>
+		/// The tag technology could not be used.
+		/// </summary>
+		OperationFailedCriticalError,
+
+		/// <summary>
+		/// The given data does not fit the operation.
+		/// </summary>
+		OperationFailedInvalidData
 	};
 
 	/// <summary>

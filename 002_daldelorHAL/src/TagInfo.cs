@@ -64,6 +64,7 @@ namespace daldelor.HAL
                 case ChipType.Mifare_1K:        // 3
                 case ChipType.Mifare_4K:        // 4
                 case ChipType.Mifare_DesFire:   // 5
+                case ChipType.MifareClassic2k:  // 7
                     break;
                 default:
                     return false;

@@ -12,6 +12,7 @@ using Java.Security;
 using Javax.Crypto;
 using Javax.Crypto.Spec;
 
+using daldelor;
 using daldelor.Logging;
 using daldelor.HAL;
 
