@@ -16,7 +16,7 @@ namespace Android.Nfc.Tech
 
         public bool IsConnected { get; private set; }
 
-        public int Timeout { get; protected set; } = 618;
+        public int Timeout { get; protected set; }
 
         public void Connect()
         {
