@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Calletia.Aux;
 using Xamarin.Forms;
 
 namespace pelsalin
@@ -36,9 +37,17 @@ namespace pelsalin
         private bool _isOnline;
         private bool _isBusy;
         private string _message;
+        // The EventBroker holds its handlers weakly: this field keeps the handler as long as the
+        // controller lives.
+        private readonly EventHandler<GenericEventArg<OnlineStatusMonitor>> _onlineChanged;
 
         public BaseView()
         {
+            // The title bar's lamp follows the OnlineStatusMonitor.
+            _isOnline = DependencyService.Resolve<OnlineStatusMonitor>().IsOnline;
+            _onlineChanged = (sender, e) => IsOnline = e.Value.IsOnline;
+            DependencyService.Resolve<EventBroker>().Subscribe(_onlineChanged);
+
             // The title bar's NFC button opens the system's NFC settings where NFC can be controlled.
             if (CanControlNfc)
                 NfcSettingsUiCmd = new UiCmd(string.Empty, Platform.NfcSettings);
@@ -88,10 +97,17 @@ namespace pelsalin
 
         public IUiCommand StartReadingCardUiCmd { get; protected set; }
 
-        private void setProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        /// <summary>
+        /// Sets a bound property; a change made on another thread (timer, scanner) is announced on
+        /// the main thread.
+        /// </summary>
+        protected void setProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            if (Device.IsInvokeRequired)
+                Device.BeginInvokeOnMainThread(() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName)));
+            else
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }
