@@ -1,9 +1,7 @@
 using System;
-using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Threading;
 using System.Threading.Tasks;
 using Soldevo.RestServer.Contract;
 using Xamarin.Forms;
@@ -17,12 +15,6 @@ namespace pelsalin
     public class HttpClientFactory
     {
         private readonly HttpClientHandler _handler = new HttpClientHandler();
-        private readonly TokenRenewal _renewal;
-
-        public HttpClientFactory()
-        {
-            _renewal = new TokenRenewal(this, _handler);
-        }
 
         /// <summary>
         /// A client on the stored ServerUri sending the stored token.
@@ -30,7 +22,7 @@ namespace pelsalin
         public HttpClient GetClient()
         {
             var settings = DependencyService.Resolve<DataService>().LoadSettings();
-            var client = createClient(settings.ServerUri, _renewal);
+            var client = createClient(settings.ServerUri);
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", settings.Token);
             return client;
         }
@@ -41,49 +33,14 @@ namespace pelsalin
         /// </summary>
         public async Task<HttpResponseMessage> RequestToken(string serverUri, CreateShopTokenDto request)
         {
-            using (var client = createClient(serverUri, _handler))
+            using (var client = createClient(serverUri))
                 return await client.PostAsJsonAsync("api/shop/token", request);
         }
 
-        private static HttpClient createClient(string serverUri, HttpMessageHandler handler)
+        private HttpClient createClient(string serverUri)
         {
             // The routes are relative, so the address must end with '/' to keep its path.
-            return new HttpClient(handler, false) { BaseAddress = new Uri(serverUri.TrimEnd('/') + "/") };
-        }
-
-        /// <summary>
-        /// The server forgets its tokens (e.g. on a restart): a request answered 401 gets a new
-        /// token for the stored settings, which is stored, and is sent once more with it.
-        /// </summary>
-        private class TokenRenewal : DelegatingHandler
-        {
-            private readonly HttpClientFactory _factory;
-
-            public TokenRenewal(HttpClientFactory factory, HttpMessageHandler innerHandler) : base(innerHandler)
-            {
-                _factory = factory;
-            }
-
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-            {
-                var response = await base.SendAsync(request, cancellationToken);
-                if (response.StatusCode != HttpStatusCode.Unauthorized)
-                    return response;
-
-                var data = DependencyService.Resolve<DataService>();
-                var settings = data.LoadSettings();
-                using (var tokenResponse = await _factory.RequestToken(settings.ServerUri, new CreateShopTokenDto { DeviceId = settings.DeviceId, AccountingPartnerId = settings.AccountingPartnerId, ApiKey = settings.ApiKey, ApiSecret = settings.ApiSecret }))
-                {
-                    if (!tokenResponse.IsSuccessStatusCode)
-                        return response;
-                    settings.Token = await tokenResponse.Content.ReadAsStringAsync();
-                }
-                data.SaveSettings(settings);
-
-                response.Dispose();
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.Token);
-                return await base.SendAsync(request, cancellationToken);
-            }
+            return new HttpClient(_handler, false) { BaseAddress = new Uri(serverUri.TrimEnd('/') + "/") };
         }
     }
 }
