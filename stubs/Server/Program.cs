@@ -29,7 +29,8 @@ namespace pelsalin.Server
             Converters = { new JsonStringEnumConverter() }
         };
 
-        private static readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
+        private static Dictionary<string, string> Tokens;
+        private static string TokensFile;
         private static readonly object Sync = new object();
         private static ServerData Data;
         private static string DataDir;
@@ -56,6 +57,10 @@ namespace pelsalin.Server
             Stored = File.Exists(ResultsFile)
                 ? JsonSerializer.Deserialize<List<StoredResult>>(File.ReadAllText(ResultsFile), FileJson)
                 : new List<StoredResult>();
+            TokensFile = Path.Combine(DataDir, "tokens.json");
+            Tokens = File.Exists(TokensFile)
+                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(TokensFile), FileJson)
+                : new Dictionary<string, string>();
 
             var builder = WebApplication.CreateBuilder();
             builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
@@ -112,7 +117,10 @@ namespace pelsalin.Server
 
             string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
             lock (Sync)
+            {
                 Tokens[token] = device.Config.Device.Id;
+                File.WriteAllText(TokensFile, JsonSerializer.Serialize(Tokens, FileJson));
+            }
             return Results.Text(token);
         }
 
