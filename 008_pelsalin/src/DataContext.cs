@@ -29,6 +29,7 @@ namespace pelsalin
         public DbSet<CounterDto> Counters { get; set; }
         public DbSet<DataPropertiesDto> DataProperties { get; set; }
         public DbSet<WakeTimeDto> WakeTimes { get; set; }
+        public DbSet<QueuedResult> Results { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using Soldevo.RestServer.Contract.Shop;
 using Xamarin.Forms;
@@ -106,6 +108,47 @@ namespace pelsalin
                     db.SaveChanges();
                     transaction.Commit();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Queues result for the server, stamped with the next EditedAt.
+        /// </summary>
+        public void AddResult(ProfiShopResultDataDto result)
+        {
+            result.EditedAt = DependencyService.Resolve<EditedAtGenerator>().Next();
+            lock (_guard)
+            {
+                using (var db = open())
+                {
+                    db.Results.Add(new QueuedResult { EditedAt = result.EditedAt, Json = JsonSerializer.Serialize(result) });
+                    db.SaveChanges();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The queued results in EditedAt order.
+        /// </summary>
+        public List<ProfiShopResultDataDto> LoadResults()
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                    return db.Results.OrderBy(r => r.EditedAt).AsEnumerable().Select(r => JsonSerializer.Deserialize<ProfiShopResultDataDto>(r.Json)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Removes the queued results with these EditedAt values.
+        /// </summary>
+        public void RemoveResults(IEnumerable<long> editedAt)
+        {
+            var keys = editedAt.ToList();
+            lock (_guard)
+            {
+                using (var db = open())
+                    db.Results.Where(r => keys.Contains(r.EditedAt)).ExecuteDelete();
             }
         }
 
