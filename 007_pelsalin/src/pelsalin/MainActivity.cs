@@ -30,6 +30,7 @@ using static Java.Text.DateFormat;
 using String = System.String;
 using Xamarin.Essentials;
 using Environment = System.Environment;
+using ThreadPriority = System.Threading.ThreadPriority;
 
 namespace pelsalin
 {

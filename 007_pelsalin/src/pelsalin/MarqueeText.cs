@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(pelsalin.MarqueeLabel), typeof(pelsalin.MaqueeTextRenderer))]
+
 namespace pelsalin
 {
     using Android.Content;
@@ -9,6 +11,7 @@ namespace pelsalin
     using System;
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
+    using Color = Android.Graphics.Color;
 
     /// <summary>
     /// Marquee labelrenderer

@@ -1,4 +1,4 @@
-// Stand-in for android.util (Xamarin.Android binding): Log, the system log (here: standard error).
+// Stand-in for android.util (Xamarin.Android binding): Log, the system log (here: standard error), units, attribute sets.
 namespace Android.Util
 {
     public static class Log
@@ -8,5 +8,14 @@ namespace Android.Util
             System.Console.Error.WriteLine("E/" + tag + ": " + msg);
             return 0;
         }
+    }
+
+    public enum ComplexUnitType
+    {
+        Px = 0
+    }
+
+    public interface IAttributeSet
+    {
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for java.util (Xamarin.Android binding): UUID, the service record a Bluetooth socket connects to.
+// Stand-in for java.util (Xamarin.Android binding): UUID, the service record a Bluetooth socket connects to, and Date.
 using System;
 
 namespace Java.Util
@@ -21,5 +21,18 @@ namespace Java.Util
         {
             return _value.ToString();
         }
+    }
+
+    public class Date
+    {
+        public Date(long date)
+        {
+            Time = date;
+        }
+
+        /// <summary>
+        /// Milliseconds since 1970-01-01 UTC.
+        /// </summary>
+        public long Time { get; }
     }
 }

@@ -10,6 +10,7 @@ namespace Microsoft.CodeAnalysis
 	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.GenericParameter, AllowMultiple = false, Inherited = false)]
 	sealed partial class NullableAttribute : Attribute
 	{
+		public readonly byte[] NullableFlags;
 		/// <summary>
 		/// A single flag is wrapped in a one-element array, so NullableFlags is always an array.
 		/// </summary>

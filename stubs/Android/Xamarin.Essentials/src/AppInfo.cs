@@ -1,18 +1,21 @@
 // Stand-in for Xamarin.Essentials.AppInfo (only ShowSettingsUI).
-using System;
+using Android.App;
+using Android.Content;
+using Android.Provider;
 
 namespace Xamarin.Essentials
 {
     public static class AppInfo
     {
         /// <summary>
-        /// Raised by ShowSettingsUI; the platform head opens the app's settings page on it.
+        /// Starts the system's settings page of this app.
         /// </summary>
-        public static event Action SettingsUIRequested;
-
         public static void ShowSettingsUI()
         {
-            SettingsUIRequested?.Invoke();
+            Context context = Application.Context;
+            context.StartActivity(new Intent(Settings.ActionApplicationDetailsSettings)
+                .SetData(Android.Net.Uri.FromParts("package", context.PackageName, null))
+                .SetFlags(ActivityFlags.NewTask));
         }
     }
 }

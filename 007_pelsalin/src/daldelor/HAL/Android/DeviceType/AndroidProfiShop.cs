@@ -14,8 +14,8 @@ public partial class AndroidProfiShop : IDeviceType
     /// </summary>
     public DeviceTypes DeviceType
     {
-        // Always reports ProfiShop, whatever the actual device is.
-        get { return DeviceTypes.ProfiShop; }
+        // Always reports AndroidProfiShop, whatever the actual device is.
+        get { return DeviceTypes.AndroidProfiShop; }
     }
 
     /// <summary>

@@ -1,0 +1,44 @@
+// Stand-in for Xamarin.Forms.Platform.Android's LabelRenderer and ElementChangedEventArgs: a label's native TextView.
+using System;
+using Android.Content;
+using Android.Widget;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+
+        public TElement NewElement { get; }
+    }
+
+    /// <summary>
+    /// Renders a Label as a TextView; the device's text screen shows labels itself, so no
+    /// renderer is created there.
+    /// </summary>
+    public class LabelRenderer : global::Android.Views.ViewGroup
+    {
+        public LabelRenderer(Context context) : base(context)
+        {
+        }
+
+        public TextView Control { get; private set; }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            if (e.NewElement != null && Control == null)
+                SetNativeControl(new TextView(Context) { Text = e.NewElement.Text });
+        }
+
+        protected void SetNativeControl(TextView control)
+        {
+            Control = control;
+        }
+    }
+}
