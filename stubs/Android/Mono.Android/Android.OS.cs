@@ -123,8 +123,16 @@ namespace Android.OS
         [ThreadStatic]
         private static Looper _current;
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+        private volatile bool _running;
+
+        private Looper()
+        {
+            Queue = new MessageQueue(this);
+        }
 
         public static Looper MainLooper { get; private set; }
+
+        public MessageQueue Queue { get; }
 
         public bool IsCurrentThread
         {
@@ -159,12 +167,17 @@ namespace Android.OS
             {
                 try
                 {
+                    looper._running = true;
                     action();
                 }
                 catch (Exception ex)
                 {
                     AndroidEnvironment.Raise(ex);
                     throw;
+                }
+                finally
+                {
+                    looper._running = false;
                 }
             }
         }
@@ -184,6 +197,24 @@ namespace Android.OS
             catch (InvalidOperationException)
             {
                 return false;
+            }
+        }
+
+        public sealed class MessageQueue
+        {
+            private readonly Looper _looper;
+
+            internal MessageQueue(Looper looper)
+            {
+                _looper = looper;
+            }
+
+            /// <summary>
+            /// Nothing is running or waiting to run.
+            /// </summary>
+            public bool IsIdle
+            {
+                get { return _looper._queue.Count == 0 && !_looper._running; }
             }
         }
 

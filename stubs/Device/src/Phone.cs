@@ -1,0 +1,266 @@
+// Stands in for the phone's system: starts the app's launcher activity on its main thread and carries out what the user does.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.Content.PM;
+using Android.Nfc;
+using Android.OS;
+using Android.StandIn;
+using daldelor.HAL;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using ZXing.Mobile;
+using Application = Xamarin.Forms.Application;
+
+namespace pelsalin.Device
+{
+    /// <summary>
+    /// The simulated phone with the app installed. Start runs the app; Command does what the user
+    /// types (see README) and gives the screen afterwards.
+    /// </summary>
+    public sealed class Phone
+    {
+        private Activity _activity;
+        private Handler _main;
+        private Exception _crash;
+
+        /// <summary>
+        /// root: the device's folder (created when missing).
+        /// </summary>
+        public Phone(string root)
+        {
+            Root = Path.GetFullPath(root);
+        }
+
+        public string Root { get; }
+
+        /// <summary>
+        /// The app's process has ended, or its activity has finished.
+        /// </summary>
+        public bool Closed
+        {
+            get { return !AppProcess.Running || _activity.IsFinishing; }
+        }
+
+        /// <summary>
+        /// Starts the app: its main thread, then the launcher activity's OnCreate, OnStart and
+        /// OnResume. Gives the screen.
+        /// </summary>
+        public string Start()
+        {
+            Directory.CreateDirectory(Root);
+            Android.StandIn.Device.Root = Root;
+            HAL.DriverPath = AppContext.BaseDirectory;
+            Type launcher = Assembly.Load("pelsalin.Android").GetTypes()
+                .Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+            var prepared = new ManualResetEventSlim();
+            var mainThread = new Thread(() =>
+            {
+                Looper.PrepareMainLooper();
+                prepared.Set();
+                try
+                {
+                    Looper.Loop();
+                }
+                catch (Exception ex)
+                {
+                    _crash = ex;
+                }
+                AppProcess.End();
+            });
+            mainThread.IsBackground = true;
+            AppProcess.Start();
+            mainThread.Start();
+            prepared.Wait();
+            _main = new Handler(Looper.MainLooper);
+            OnMain(() =>
+            {
+                _activity = (Activity)Activator.CreateInstance(launcher);
+                var instrumentation = new Instrumentation();
+                instrumentation.CallActivityOnCreate(_activity, null);
+                instrumentation.CallActivityOnStart(_activity);
+                instrumentation.CallActivityOnResume(_activity);
+            });
+            return Screen();
+        }
+
+        /// <summary>
+        /// Carries out one typed command and gives the screen afterwards.
+        /// </summary>
+        public string Command(string line)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+            string problem = null;
+            if (Closed)
+                return Screen();
+            switch (words[0])
+            {
+                case "press":
+                    problem = OnMainUser(() =>
+                    {
+                        Button button = Find<Button>(b => b.IsVisible && b.IsEnabled && Named(b, rest));
+                        button?.SendClicked();
+                        return button != null;
+                    }, "no button " + rest);
+                    break;
+                case "type":
+                    problem = Fill<Entry>(rest, (entry, text) => entry.Text = text);
+                    break;
+                case "pick":
+                    problem = Fill<Picker>(rest, (picker, item) => picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => i.Equals(item, StringComparison.OrdinalIgnoreCase))));
+                    break;
+                case "answer":
+                    problem = OnMainUser(() => Answer(rest), "no dialog button " + rest);
+                    break;
+                case "grant":
+                case "deny":
+                    PermissionRequest request = Android.StandIn.Device.PermissionRequest;
+                    if (request == null)
+                        problem = "no permission request";
+                    else
+                        request.Answer(words[0] == "grant");
+                    break;
+                case "tap":
+                    NfcAdapter.GetDefaultAdapter(Android.App.Application.Context).TapCard(rest);
+                    break;
+                case "lift":
+                    NfcAdapter.GetDefaultAdapter(Android.App.Application.Context).LiftCard();
+                    break;
+                case "scan":
+                    if (!MobileBarcodeScanner.Show(rest))
+                        problem = "no scanner open";
+                    break;
+                case "back":
+                    OnMain(() => _activity.OnBackPressed());
+                    break;
+                case "show":
+                    break;
+                case "quit":
+                    AppProcess.End();
+                    break;
+                default:
+                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit";
+                    break;
+            }
+            Idle();
+            return (problem == null ? "" : "? " + problem + "\n") + Screen();
+        }
+
+        /// <summary>
+        /// The screen as text: the page, the open dialogs and requests, what the system showed
+        /// since the last look, and whether the app has closed.
+        /// </summary>
+        public string Screen()
+        {
+            string screen = string.Empty;
+            if (AppProcess.Running)
+                OnMain(() => screen = PageText.Of(_activity as FormsAppCompatActivity));
+            while (Android.StandIn.Device.Notices.TryDequeue(out string notice))
+                screen += notice + "\n";
+            if (_crash != null)
+                screen += "app crashed: " + _crash + "\n";
+            if (Closed)
+                screen += "app closed\n";
+            return screen;
+        }
+
+        private static bool Named(Button button, string name)
+        {
+            return string.Equals(button.Text, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals((button.ImageSource as FileImageSource)?.File, name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static T Find<T>(Func<T, bool> match) where T : Element
+        {
+            return PageText.Elements(Application.Current?.MainPage).OfType<T>().FirstOrDefault(match);
+        }
+
+        /// <summary>
+        /// rest: "&lt;index or name&gt; &lt;value&gt;"; the control of that 1-based index among the
+        /// visible ones of its kind, or whose name (PageText.NameOf) starts with the word.
+        /// </summary>
+        private string Fill<T>(string rest, Action<T, string> set) where T : VisualElement
+        {
+            string[] parts = rest.Split(' ', 2);
+            string value = parts.Length > 1 ? parts[1] : string.Empty;
+            return OnMainUser(() =>
+            {
+                T[] controls = PageText.Elements(Application.Current?.MainPage).OfType<T>().Where(c => c.IsVisible && c.IsEnabled).ToArray();
+                T control = int.TryParse(parts[0], out int index) && index > 0 && index <= controls.Length
+                    ? controls[index - 1]
+                    : controls.FirstOrDefault(c => PageText.NameOf(c).StartsWith(parts[0], StringComparison.OrdinalIgnoreCase));
+                if (control == null)
+                    return false;
+                set(control, value);
+                return true;
+            }, "no " + typeof(T).Name.ToLowerInvariant() + " " + parts[0]);
+        }
+
+        private bool Answer(string button)
+        {
+            var activity = (FormsAppCompatActivity)_activity;
+            Xamarin.Forms.Internals.AlertArguments alert;
+            lock (activity.Alerts)
+                alert = activity.Alerts.FirstOrDefault();
+            if (alert == null || !string.Equals(button, alert.Accept, StringComparison.OrdinalIgnoreCase) && !string.Equals(button, alert.Cancel, StringComparison.OrdinalIgnoreCase))
+                return false;
+            lock (activity.Alerts)
+                activity.Alerts.Remove(alert);
+            alert.SetResult(string.Equals(button, alert.Accept, StringComparison.OrdinalIgnoreCase));
+            return true;
+        }
+
+        /// <summary>
+        /// A touch of the user on the main thread: the activity hears of the interaction first.
+        /// Gives the problem when action found nothing to touch.
+        /// </summary>
+        private string OnMainUser(Func<bool> action, string problem)
+        {
+            bool done = false;
+            OnMain(() =>
+            {
+                _activity.OnUserInteraction();
+                done = action();
+            });
+            return done ? null : problem;
+        }
+
+        /// <summary>
+        /// Runs action on the app's main thread and waits for it (up to 10 s).
+        /// </summary>
+        private void OnMain(Action action)
+        {
+            var done = new ManualResetEventSlim();
+            if (_main.Post(() =>
+            {
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            }))
+                done.Wait(TimeSpan.FromSeconds(10));
+        }
+
+        /// <summary>
+        /// Waits until the main thread has nothing more to do.
+        /// </summary>
+        private void Idle()
+        {
+            for (int i = 0; i < 100 && AppProcess.Running; i++)
+            {
+                OnMain(() => { });
+                if (_main.Looper.Queue.IsIdle)
+                    return;
+            }
+        }
+    }
+}
