@@ -1,0 +1,46 @@
+using System.IO;
+using System.Linq;
+using daldelor.HAL;
+using Xunit;
+
+namespace App.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartReachesStartUpPageOnceThePermissionsAreGranted()
+        {
+            using var phone = new StartedPhone();
+            Assert.StartsWith("== RootPage", phone.Screen);
+            Assert.Contains("permission request: android.permission.CAMERA", phone.Screen);
+
+            string screen = phone.Do("grant");
+
+            Assert.StartsWith("== StartUpPage\n", screen);
+            Assert.Contains("label: Start\n", screen);
+            Assert.Contains("button [Beenden]\n", screen);
+            Assert.Contains("toast: android.permission.REQUEST_INSTALL_PACKAGES Denied", screen);
+            Assert.False(phone.Phone.Closed);
+            string log = Directory.GetFiles(Path.Combine(phone.Phone.Root, "Android/data/pelsalin.android/files/log")).Single();
+            Assert.Contains("MainActivity.init()", File.ReadAllText(log));
+            Assert.NotNull(HAL.GetBest<IRfid_3>());
+            Assert.NotNull(HAL.GetBest<IBluetoothPrinter>());
+            Assert.Equal(DeviceTypes.AndroidProfiShop, HAL.GetBest<IDeviceType>().DeviceType);
+        }
+
+        [Fact]
+        public void RefusedPermissionShowsTheDialogThenTheSettingsAndCloses()
+        {
+            using var phone = new StartedPhone();
+
+            string screen = phone.Do("deny");
+
+            Assert.Contains("dialog: Anwendung wird beendet - Bitte stimmen sie den benötigten Berechtigungen zu, um die App verwenden zu können. [OK]", screen);
+            Assert.False(phone.Phone.Closed);
+            screen = phone.Do("answer OK");
+            Assert.Contains("activity started: Intent { act=android.settings.APPLICATION_DETAILS_SETTINGS dat=package:pelsalin.android ", screen);
+            Assert.EndsWith("app closed\n", screen);
+            Assert.True(phone.Phone.Closed);
+        }
+    }
+}
