@@ -42,7 +42,7 @@ namespace pelsalin.Device
         /// </summary>
         public bool Closed
         {
-            get { return !AppProcess.Running || _activity.IsFinishing; }
+            get { return !AppProcess.Running || _activity?.IsFinishing == true; }
         }
 
         /// <summary>
