@@ -8,7 +8,7 @@ namespace App.Tests
     public class StartTests
     {
         [Fact]
-        public void StartReachesStartUpPageOnceThePermissionsAreGranted()
+        public void StartGoesThroughStartUpToInitialSettingsOnceThePermissionsAreGranted()
         {
             using var phone = new StartedPhone();
             Assert.StartsWith("== RootPage", phone.Screen);
@@ -16,8 +16,8 @@ namespace App.Tests
 
             string screen = phone.Do("grant");
 
-            Assert.StartsWith("== StartUpPage\n", screen);
-            Assert.Contains("label: Start\n", screen);
+            // StartUp shows StartUpPage, then routes a device without settings to InitialSettings.
+            Assert.StartsWith("== InitialSettingsPage\n", screen);
             Assert.Contains("button [Beenden]\n", screen);
             Assert.Contains("toast: android.permission.REQUEST_INSTALL_PACKAGES Denied", screen);
             Assert.False(phone.Phone.Closed);
