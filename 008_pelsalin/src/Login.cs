@@ -9,7 +9,8 @@ namespace pelsalin
 {
     /// <summary>
     /// Controller of LoginPage: the event valid now, its point of sale and the user. A picker
-    /// whose list has one entry is hidden and that entry chosen.
+    /// whose list has one entry is hidden and that entry chosen. A login records SessionStart and
+    /// opens Debit.
     /// </summary>
     public class Login : BaseView, ILogin
     {
@@ -25,10 +26,16 @@ namespace pelsalin
             Title = Properties.Resources.titel_Login;
             ExitUiCmd = new UiCmd(Properties.Resources.btn_Exit, () => new Unload());
             DownloadConfigUiCmd = new UiCmd(Properties.Resources.btn_Download, downloadConfig);
-            EnterUiCmd = new UiCmd(Properties.Resources.btn_Login, () => { });
+            EnterUiCmd = new UiCmd(Properties.Resources.btn_Login, enter);
             fill();
+            DependencyService.Resolve<AutoShutdown>().Start();
             Helper.ShowPage(new LoginPage(this));
         }
+
+        /// <summary>
+        /// The logged-in session; null when nobody is logged in.
+        /// </summary>
+        public static LoginSession Session { get; private set; }
 
         public bool EventsVisible
         {
@@ -84,6 +91,18 @@ namespace pelsalin
         public IUiCommand EnterUiCmd { get; }
 
         /// <summary>
+        /// Records the session's SessionFinish and ends it; nothing when nobody is logged in.
+        /// </summary>
+        public static void Logout()
+        {
+            if (Session == null)
+                return;
+
+            DependencyService.Resolve<DataService>().AddResult(new ProfiShopResultDataDto { SessionFinish = new SessionFinishDto { ID = Session.Id, End = DateTime.Now } });
+            Session = null;
+        }
+
+        /// <summary>
         /// The events of the stored config valid now.
         /// </summary>
         private void fill()
@@ -93,6 +112,49 @@ namespace pelsalin
             Events = events;
             EventsVisible = events.Count != 1;
             Event = events.Count == 1 ? events[0] : null;
+        }
+
+        /// <summary>
+        /// Logs the user in with the chosen event and point of sale when the password is the
+        /// user's.
+        /// </summary>
+        private void enter()
+        {
+            if (IsBusy)
+                return;
+
+            var data = DependencyService.Resolve<DataService>();
+            var config = data.LoadConfig();
+            var user = config.Users?.FirstOrDefault(u => u.Name == User);
+            if (string.IsNullOrEmpty(user?.Password) || user.Password != Password)
+                Message = Properties.Resources.txt_LoginFailed;
+            else if (Event == null)
+                Message = Properties.Resources.label_pick_event;
+            else if (PointOfSale == null)
+                Message = Properties.Resources.label_pick_PointOfSale;
+            else
+            {
+                var shopEvent = (ShopEventDto)Event;
+                var pointOfSale = (ShopPointOfSalesDto)PointOfSale;
+                var settings = data.LoadSettings();
+                Session = new LoginSession(Guid.NewGuid().ToString(), user, shopEvent, pointOfSale);
+                data.AddResult(new ProfiShopResultDataDto
+                {
+                    SessionStart = new SessionStartDto
+                    {
+                        ID = Session.Id,
+                        DeviceID = settings.DeviceId,
+                        UserID = user.Id,
+                        Start = DateTime.Now,
+                        EventID = shopEvent.Id,
+                        PointOfSaleID = pointOfSale.Id,
+                        SyncTimestamp = config.DataProperties?.SyncTimeStamp ?? default,
+                        AbrPartnerId = settings.AccountingPartnerId
+                    }
+                });
+                _ = DependencyService.Resolve<SendResultDataToServer>().Send();
+                new Debit();
+            }
         }
 
         private async void downloadConfig()
@@ -106,6 +168,7 @@ namespace pelsalin
             {
                 await Config.DownloadConfig();
                 fill();
+                DependencyService.Resolve<AutoShutdown>().Start();
             }
             catch (Exception ex)
             {
