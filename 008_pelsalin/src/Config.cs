@@ -29,8 +29,9 @@ namespace pelsalin
         public IUiCommand SettingsUiCmd { get; }
 
         /// <summary>
-        /// Downloads the config, stores it in place of the old one and sets the wake alarm to the
-        /// next of its WakeTimes (their time of day).
+        /// Downloads the config, stores it in place of the old one, sets the wake alarm to the
+        /// next of its WakeTimes (their time of day) and lets SoftwareUpdate fetch a newer package
+        /// (the sync job, without the app, has none).
         /// </summary>
         public static async Task DownloadConfig()
         {
@@ -46,6 +47,10 @@ namespace pelsalin
                 alarm.Init(DependencyService.Resolve<daldelor.Logging.ILogger>());
                 alarm.SetAlarm(config.WakeTimes.Select(w => now.Date + w.Timestamp.TimeOfDay).Select(t => t > now ? t : t.AddDays(1)).Min());
             }
+
+            var update = DependencyService.Resolve<SoftwareUpdate>();
+            if (update != null)
+                await update.Download();
         }
 
         private async void download()

@@ -16,6 +16,20 @@ namespace pelsalin
     {
         private readonly object _guard = new object();
         private string _file;
+        private readonly string _appDataDirectory;
+
+        public DataService()
+        {
+        }
+
+        /// <summary>
+        /// appDataDirectory: the app's files folder, for the sync job that runs without the app
+        /// (without its IPlatformHelper).
+        /// </summary>
+        public DataService(string appDataDirectory)
+        {
+            _appDataDirectory = appDataDirectory;
+        }
 
         /// <summary>
         /// The stored settings; null before InitialSettings stored them.
@@ -156,7 +170,7 @@ namespace pelsalin
         {
             if (_file == null)
             {
-                var folder = Path.Combine(DependencyService.Resolve<IPlatformHelper>().AppDataDirectory, "data");
+                var folder = Path.Combine(_appDataDirectory ?? DependencyService.Resolve<IPlatformHelper>().AppDataDirectory, "data");
                 Directory.CreateDirectory(folder);
                 var file = Path.Combine(folder, "app.db");
                 using (var db = new DataContext(file))

@@ -28,8 +28,8 @@ namespace pelsalin
             // can run without the app.
             SQLitePCL.Batteries_V2.Init();
 
-            // init ScheduledJob
-            _service = new ScheduledJobService();
+            // init ScheduledJob on the app's files folder (as MainActivity.Init finds it)
+            _service = new ScheduledJobService(Android.App.Application.Context.GetExternalFilesDir("log").Parent);
         }
 
         public override void OnDestroy()

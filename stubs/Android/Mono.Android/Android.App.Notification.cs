@@ -1,5 +1,6 @@
 // Stand-in for android.app notifications (Xamarin.Android binding): NotificationManager, NotificationChannel, Notification.Builder.
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.StandIn;
 
@@ -92,6 +93,14 @@ namespace Android.App
         /// The notifications shown now, by id.
         /// </summary>
         internal Dictionary<int, Notification> Shown { get; } = new Dictionary<int, Notification>();
+
+        /// <summary>
+        /// Stand-in only: the notifications shown now, "id: title: text" each.
+        /// </summary>
+        public IEnumerable<string> Active
+        {
+            get { return Shown.Select(n => n.Key + ": " + n.Value); }
+        }
 
         public void CreateNotificationChannel(NotificationChannel channel)
         {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Android.Runtime;
 using Android.StandIn;
@@ -21,6 +22,14 @@ namespace Android.OS
         public string GetString(string key)
         {
             return _values.TryGetValue(key, out object value) ? value as string : null;
+        }
+
+        /// <summary>
+        /// Stand-in only: the string values (what a PersistableBundle keeps of a job).
+        /// </summary>
+        internal Dictionary<string, string> Strings
+        {
+            get { return _values.Where(v => v.Value is string).ToDictionary(v => v.Key, v => (string)v.Value); }
         }
 
         protected void Put(string key, object value)

@@ -1,5 +1,6 @@
 // Stands in for the phone's system: starts the app's launcher activity on its main thread and carries out what the user does.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -25,6 +26,7 @@ namespace pelsalin.Device
     {
         private Activity _activity;
         private Handler _main;
+        private Thread _mainThread;
         private Exception _crash;
 
         /// <summary>
@@ -56,7 +58,25 @@ namespace pelsalin.Device
             HAL.DriverPath = AppContext.BaseDirectory;
             Type launcher = Assembly.Load("pelsalin.Android").GetTypes()
                 .Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            StartProcess();
+            OnMain(() =>
+            {
+                _activity = (Activity)Activator.CreateInstance(launcher);
+                var instrumentation = new Instrumentation();
+                instrumentation.CallActivityOnCreate(_activity, null);
+                instrumentation.CallActivityOnStart(_activity);
+                instrumentation.CallActivityOnResume(_activity);
+            });
+            return Screen();
+        }
 
+        /// <summary>
+        /// Starts the app's process: its main thread running the main looper (once the last
+        /// process's main thread has ended).
+        /// </summary>
+        private void StartProcess()
+        {
+            _mainThread?.Join();
             var prepared = new ManualResetEventSlim();
             var mainThread = new Thread(() =>
             {
@@ -73,19 +93,11 @@ namespace pelsalin.Device
                 AppProcess.End();
             });
             mainThread.IsBackground = true;
+            _mainThread = mainThread;
             AppProcess.Start();
             mainThread.Start();
             prepared.Wait();
             _main = new Handler(Looper.MainLooper);
-            OnMain(() =>
-            {
-                _activity = (Activity)Activator.CreateInstance(launcher);
-                var instrumentation = new Instrumentation();
-                instrumentation.CallActivityOnCreate(_activity, null);
-                instrumentation.CallActivityOnStart(_activity);
-                instrumentation.CallActivityOnResume(_activity);
-            });
-            return Screen();
         }
 
         /// <summary>
@@ -96,6 +108,9 @@ namespace pelsalin.Device
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
             string problem = null;
+            string system = System(words[0], rest);
+            if (system != null)
+                return system;
             if (Closed)
                 return Screen();
             switch (words[0])
@@ -144,11 +159,42 @@ namespace pelsalin.Device
                     AppProcess.End();
                     break;
                 default:
-                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit";
+                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit, jobs, runjobs [hours], notifications";
                     break;
             }
             Idle();
             return (problem == null ? "" : "? " + problem + "\n") + Screen();
+        }
+
+        /// <summary>
+        /// The commands of the phone's system, with the app open or closed: "jobs" lists the
+        /// scheduled jobs, "runjobs [hours]" runs those due now or within that many hours (as if
+        /// that time had passed; with the app closed in a process of their own), "notifications"
+        /// lists the shown notifications. Gives the screen, null for any other command.
+        /// </summary>
+        private string System(string command, string rest)
+        {
+            Directory.CreateDirectory(Root);
+            Android.StandIn.Device.Root = Root;
+            switch (command)
+            {
+                case "jobs":
+                    return string.Concat(Jobs.List().Select(j => j + "\n")) + Screen();
+                case "runjobs":
+                    bool closed = !AppProcess.Running;
+                    if (closed)
+                        StartProcess();
+                    Jobs.RunDue(DateTime.Now.AddHours(rest.Length > 0 ? double.Parse(rest, CultureInfo.InvariantCulture) : 0), Assembly.Load("pelsalin.Android"));
+                    if (closed)
+                        AppProcess.End();
+                    else
+                        Idle();
+                    return Screen();
+                case "notifications":
+                    return string.Concat(((NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService)).Active.Select(n => "notification " + n + "\n")) + Screen();
+                default:
+                    return null;
+            }
         }
 
         /// <summary>

@@ -1,20 +1,24 @@
 // Stands in for the phone's user at the host: the device folder from the command line, commands typed on standard input.
 using System;
+using System.Linq;
 
 namespace pelsalin.Device
 {
     public static class Program
     {
         /// <summary>
-        /// pelsalin.Device [device folder, default ./device]; prints the screen after the start and
-        /// after each command until the app closes or "quit".
+        /// pelsalin.Device [--closed] [device folder, default ./device]; prints the screen after the
+        /// start and after each command until the app closes or "quit". With --closed the app is
+        /// not started and commands are read to the end of the input (the system's commands: jobs,
+        /// runjobs, notifications).
         /// </summary>
         public static int Main(string[] args)
         {
-            var phone = new Phone(args.Length > 0 ? args[0] : "device");
-            Console.WriteLine(phone.Start());
+            bool closed = args.Contains("--closed");
+            var phone = new Phone(args.FirstOrDefault(a => a != "--closed") ?? "device");
+            Console.WriteLine(closed ? phone.Screen() : phone.Start());
             string line;
-            while (!phone.Closed && (line = Console.ReadLine()) != null)
+            while ((closed || !phone.Closed) && (line = Console.ReadLine()) != null)
             {
                 if (line.Trim().Length == 0)
                     continue;

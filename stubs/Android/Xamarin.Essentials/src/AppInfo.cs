@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials.AppInfo (only ShowSettingsUI).
+// Stand-in for Xamarin.Essentials.AppInfo (BuildString and ShowSettingsUI).
 using Android.App;
 using Android.Content;
 using Android.Provider;
@@ -7,6 +7,18 @@ namespace Xamarin.Essentials
 {
     public static class AppInfo
     {
+        /// <summary>
+        /// The installed app's build number, its manifest's versionCode.
+        /// </summary>
+        public static string BuildString
+        {
+            get
+            {
+                Context context = Application.Context;
+                return context.PackageManager.GetPackageInfo(context.PackageName, Android.Content.PM.PackageInfoFlags.MetaData).VersionCode.ToString();
+            }
+        }
+
         /// <summary>
         /// Starts the system's settings page of this app.
         /// </summary>
