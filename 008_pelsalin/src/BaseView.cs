@@ -40,6 +40,7 @@ namespace pelsalin
         // The EventBroker holds its handlers weakly: this field keeps the handler as long as the
         // controller lives.
         private readonly EventHandler<GenericEventArg<OnlineStatusMonitor>> _onlineChanged;
+        private readonly EventHandler<GenericEventArg<IAppCustomizationService>> _customizationChanged;
 
         public BaseView()
         {
@@ -47,6 +48,14 @@ namespace pelsalin
             _isOnline = DependencyService.Resolve<OnlineStatusMonitor>().IsOnline;
             _onlineChanged = (sender, e) => IsOnline = e.Value.IsOnline;
             DependencyService.Resolve<EventBroker>().Subscribe(_onlineChanged);
+
+            // A switched customization (AppCustomizationService) shows its icon and splash at once.
+            _customizationChanged = (sender, e) =>
+            {
+                propertyChanged(nameof(CustomizedIconFile));
+                propertyChanged(nameof(CustomizedSplashFile));
+            };
+            DependencyService.Resolve<EventBroker>().Subscribe(_customizationChanged);
 
             // The title bar's NFC button opens the system's NFC settings where NFC can be controlled.
             if (CanControlNfc)
@@ -98,12 +107,20 @@ namespace pelsalin
         public IUiCommand StartReadingCardUiCmd { get; protected set; }
 
         /// <summary>
-        /// Sets a bound property; a change made on another thread (timer, scanner) is announced on
-        /// the main thread.
+        /// Sets a bound property and announces the change.
         /// </summary>
         protected void setProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             field = value;
+            propertyChanged(propertyName);
+        }
+
+        /// <summary>
+        /// Announces a changed bound property; a change made on another thread (timer, scanner) is
+        /// announced on the main thread.
+        /// </summary>
+        private void propertyChanged(string propertyName)
+        {
             if (Device.IsInvokeRequired)
                 Device.BeginInvokeOnMainThread(() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName)));
             else

@@ -88,7 +88,7 @@ namespace pelsalin
             // component while running can end the app.
             _pendingAlias = customizationId;
 
-            DependencyService.Resolve<EventBroker>().Raise(this, this);
+            DependencyService.Resolve<EventBroker>().Raise<IAppCustomizationService>(this, this);
         }
 
         internal void EnableComponentIfPending()
