@@ -29,13 +29,14 @@ namespace Xamarin.Forms
 
         /// <summary>
         /// Sets the platform services (the device's main looper, Android's named sizes) and the
-        /// system resources provider.
+        /// system resources provider, and registers the exported renderers.
         /// </summary>
         public static void Init(Context activity, Bundle bundle)
         {
             Device.SetIdiom(TargetIdiom.Phone);
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices();
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
     }

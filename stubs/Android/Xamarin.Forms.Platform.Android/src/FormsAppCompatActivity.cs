@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity: the activity hosting the Forms application on the simulated device.
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.StandIn;
 using Xamarin.Forms.Internals;
@@ -40,7 +41,19 @@ namespace Xamarin.Forms.Platform.Android
                 shown = application.MainPage;
                 ((IVisualElementController)shown).IsPlatformEnabled = true;
                 ((IPageController)shown).SendAppearing();
+                render(shown);
             };
+        }
+
+        /// <summary>
+        /// Gives each label of the page whose type has an exported renderer (a LabelRenderer) its
+        /// renderer, as the platform does when it shows a page.
+        /// </summary>
+        private void render(Page page)
+        {
+            foreach (Label label in page.Descendants().OfType<Label>())
+                if (Registrar.Registered.GetHandlerTypeForObject(label) is System.Type type && typeof(LabelRenderer).IsAssignableFrom(type))
+                    ((LabelRenderer)System.Activator.CreateInstance(type, this)).SetElement(label);
         }
 
         /// <summary>

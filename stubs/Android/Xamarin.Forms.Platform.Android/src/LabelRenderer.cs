@@ -19,8 +19,8 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// Renders a Label as a TextView; the device's text screen shows labels itself, so no
-    /// renderer is created there.
+    /// Renders a Label as a TextView. The activity creates one for a label whose type has an
+    /// exported renderer when its page is shown (the device's text screen shows labels itself).
     /// </summary>
     public class LabelRenderer : global::Android.Views.ViewGroup
     {
@@ -29,6 +29,15 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public TextView Control { get; private set; }
+
+        public Label Element { get; private set; }
+
+        public void SetElement(VisualElement element)
+        {
+            Label oldElement = Element;
+            Element = (Label)element;
+            OnElementChanged(new ElementChangedEventArgs<Label>(oldElement, Element));
+        }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<Label> e)
         {
