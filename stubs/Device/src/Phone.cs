@@ -108,7 +108,7 @@ namespace pelsalin.Device
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
             string problem = null;
-            string system = System(words[0], rest);
+            string system = SystemCommand(words[0], rest);
             if (system != null)
                 return system;
             if (Closed)
@@ -172,7 +172,7 @@ namespace pelsalin.Device
         /// that time had passed; with the app closed in a process of their own), "notifications"
         /// lists the shown notifications. Gives the screen, null for any other command.
         /// </summary>
-        private string System(string command, string rest)
+        private string SystemCommand(string command, string rest)
         {
             Directory.CreateDirectory(Root);
             Android.StandIn.Device.Root = Root;
