@@ -30,6 +30,7 @@ namespace pelsalin
         public DbSet<DataPropertiesDto> DataProperties { get; set; }
         public DbSet<WakeTimeDto> WakeTimes { get; set; }
         public DbSet<QueuedResult> Results { get; set; }
+        public DbSet<CardNumberCounter> CardNumbers { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

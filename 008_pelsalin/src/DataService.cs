@@ -152,6 +152,25 @@ namespace pelsalin
             }
         }
 
+        /// <summary>
+        /// The next running card number of this device: 1, 2, ...
+        /// </summary>
+        public int NextCardNumber()
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                {
+                    var counter = db.CardNumbers.FirstOrDefault();
+                    if (counter == null)
+                        db.CardNumbers.Add(counter = new CardNumberCounter());
+                    counter.Last++;
+                    db.SaveChanges();
+                    return counter.Last;
+                }
+            }
+        }
+
         private DataContext open()
         {
             if (_file == null)
