@@ -87,8 +87,8 @@ namespace pelsalin
         }
 
         /// <summary>
-        /// Asks the server for the card's state and pending webcharges; offline or on failure the
-        /// card stays NotValidated without webcharges.
+        /// Asks the server for the card's state and pending webcharges (those not booked by a queued
+        /// WebChargeState); offline or on failure the card stays NotValidated without webcharges.
         /// </summary>
         private async Task<List<WebchargeDto>> validate(PcModel card)
         {
@@ -106,7 +106,10 @@ namespace pelsalin
                     var answer = await response.Content.ReadFromJsonAsync<PaycardWebchargesDto>();
                     // Both enums list the same states in the same order.
                     card.IsValidatedByServer = (PcModel.OnlineValidationStates)answer.ValidationState;
-                    return answer.Webcharges ?? new List<WebchargeDto>();
+                    // A webcharge booked here stays listed by the server until its WebChargeState
+                    // is sent.
+                    var booked = DependencyService.Resolve<DataService>().LoadResults().Where(r => r.WebChargeState != null).Select(r => r.WebChargeState.idWebaufladung).ToList();
+                    return (answer.Webcharges ?? new List<WebchargeDto>()).Where(w => !booked.Contains(w.ID)).ToList();
                 }
             }
             catch (Exception ex)
