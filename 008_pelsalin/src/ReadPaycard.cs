@@ -45,10 +45,12 @@ namespace pelsalin
             var service = DependencyService.Resolve<PaycardService>();
             while (true)
             {
+                Task<PcModel> reading = null;
                 PcModel card;
                 try
                 {
-                    card = await service.ReadCard();
+                    reading = service.ReadCard();
+                    card = await reading;
                     IsBusy = true;
                     Message = Properties.Resources.txt_ReadingCard;
                 }
@@ -59,6 +61,9 @@ namespace pelsalin
                 catch (Exception ex)
                 {
                     Message = ex.Message;
+                    // Without a reading the reader could not start: there is nothing to wait for.
+                    if (reading == null)
+                        return;
                     continue;
                 }
 
