@@ -1,6 +1,7 @@
 // Stands in for the phone's screen: the shown Forms page and its open alerts as text.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -9,8 +10,8 @@ namespace pelsalin.Device
 {
     /// <summary>
     /// One line per control, in the page's order: labels, entries and pickers (numbered per kind),
-    /// buttons with their state, images by file; hidden controls are left out, hidden buttons
-    /// marked.
+    /// buttons with their state, images by file, box views by colour; hidden controls are left
+    /// out, hidden buttons marked.
     /// </summary>
     public static class PageText
     {
@@ -89,6 +90,8 @@ namespace pelsalin.Device
                     return "image: " + FileOf(image.Source);
                 case ActivityIndicator busy when busy.IsRunning:
                     return "busy";
+                case BoxView box:
+                    return "box: " + ColorName(box.Color);
                 default:
                     return null;
             }
@@ -103,6 +106,15 @@ namespace pelsalin.Device
         private static string Disabled(VisualElement control)
         {
             return control.IsEnabled ? "" : " (disabled)";
+        }
+
+        /// <summary>
+        /// The name of Color's field of that colour, else its hex value.
+        /// </summary>
+        private static string ColorName(Color color)
+        {
+            return typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => f.FieldType == typeof(Color) && color.Equals(f.GetValue(null)))?.Name ?? color.ToHex();
         }
 
         private static string FileOf(ImageSource source)

@@ -23,6 +23,9 @@ namespace pelsalin.Device
     /// </summary>
     public sealed class Phone
     {
+        private const int WaitSeconds = 20;
+        private static Thread _lastMainThread;
+
         private Activity _activity;
         private Handler _main;
         private Exception _crash;
@@ -73,6 +76,10 @@ namespace pelsalin.Device
                 AppProcess.End();
             });
             mainThread.IsBackground = true;
+            // The main thread of the app that ran before ends its process on leaving: it must be
+            // gone before the next process starts.
+            _lastMainThread?.Join(TimeSpan.FromSeconds(10));
+            _lastMainThread = mainThread;
             AppProcess.Start();
             mainThread.Start();
             prepared.Wait();
@@ -138,13 +145,17 @@ namespace pelsalin.Device
                 case "back":
                     OnMain(() => _activity.OnBackPressed());
                     break;
+                case "wait":
+                    if (!WaitFor(rest))
+                        problem = "not shown within " + WaitSeconds + " s: " + rest;
+                    break;
                 case "show":
                     break;
                 case "quit":
                     AppProcess.End();
                     break;
                 default:
-                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit";
+                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, wait <text>, show, quit";
                     break;
             }
             Idle();
@@ -248,6 +259,24 @@ namespace pelsalin.Device
                 }
             }))
                 done.Wait(TimeSpan.FromSeconds(10));
+        }
+
+        /// <summary>
+        /// Waits until the screen shows text (up to WaitSeconds), for what the app does off the
+        /// main thread (HTTP, timers).
+        /// </summary>
+        private bool WaitFor(string text)
+        {
+            DateTime until = DateTime.UtcNow.AddSeconds(WaitSeconds);
+            bool shown = false;
+            while (AppProcess.Running && DateTime.UtcNow < until)
+            {
+                OnMain(() => shown = PageText.Of(_activity as FormsAppCompatActivity).Contains(text));
+                if (shown)
+                    break;
+                Thread.Sleep(50);
+            }
+            return shown;
         }
 
         /// <summary>
