@@ -1,5 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -30,10 +37,94 @@ namespace App.Tests
             return Phone.Command(command);
         }
 
+        /// <summary>
+        /// On InitialSettingsPage: scans the QR code qr and types the server address; gives the
+        /// screen.
+        /// </summary>
+        public string FillSettings(string serverUri, string qr)
+        {
+            Do("press QR-Code scannen");
+            Do("scan " + qr);
+            return Do("type Server " + serverUri);
+        }
+
         public void Dispose()
         {
             Phone.Command("quit");
             Directory.Delete(Phone.Root, true);
+        }
+    }
+
+    /// <summary>
+    /// The server stand-in (stubs/Server) as its own process on a free loopback port with a copy
+    /// of its sample data; disposing stops it and removes the copy.
+    /// </summary>
+    public sealed class ServerProcess : IDisposable
+    {
+        /// <summary>
+        /// The QR code of the sample data's device PS-0001.
+        /// </summary>
+        public const string Qr = "{\"deviceId\":\"PS-0001\",\"accountingPartnerId\":1001,\"apiKey\":\"k3Yd8Qm2Lp7Rt5Vx\",\"apiSecret\":\"s9Hf4Jw6Nc1Zb8Gq\"}";
+
+        private readonly Process _process;
+        private readonly string _folder = Directory.CreateTempSubdirectory("server").FullName;
+
+        public ServerProcess()
+        {
+            string dll = typeof(ServerProcess).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDll").Value;
+            File.Copy(Path.Combine(Path.GetDirectoryName(dll), "data.json"), Path.Combine(_folder, "data.json"));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(dll);
+            start.ArgumentList.Add(Port.ToString());
+            start.ArgumentList.Add(Path.Combine(_folder, "data.json"));
+            _process = Process.Start(start);
+            _process.OutputDataReceived += (sender, e) => { };
+            _process.ErrorDataReceived += (sender, e) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    client.GetStringAsync(Uri + "api/ping").Wait();
+                    return;
+                }
+                catch (AggregateException) when (i < 150 && !_process.HasExited)
+                {
+                    Thread.Sleep(200);
+                }
+                catch
+                {
+                    Stop();
+                    throw;
+                }
+            }
+        }
+
+        public int Port { get; }
+
+        /// <summary>
+        /// The server's address as the app takes it (InitialSettings' ServerUri).
+        /// </summary>
+        public string Uri => "http://127.0.0.1:" + Port + "/";
+
+        public void Stop()
+        {
+            if (!_process.HasExited)
+                _process.Kill(true);
+            _process.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            _process.Dispose();
+            Directory.Delete(_folder, true);
         }
     }
 }
