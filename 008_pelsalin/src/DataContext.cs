@@ -31,6 +31,8 @@ namespace pelsalin
         public DbSet<WakeTimeDto> WakeTimes { get; set; }
         public DbSet<QueuedResult> Results { get; set; }
         public DbSet<CardNumberCounter> CardNumbers { get; set; }
+        public DbSet<StoredReceipt> Receipts { get; set; }
+        public DbSet<PrinterChoice> PrinterChoices { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

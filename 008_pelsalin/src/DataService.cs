@@ -171,6 +171,69 @@ namespace pelsalin
             }
         }
 
+        /// <summary>
+        /// The next running sale number of this device: one above the last stored receipt's.
+        /// </summary>
+        public int NextSaleNumber()
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                    return (db.Receipts.Max(r => (int?)r.SaleNr) ?? 0) + 1;
+            }
+        }
+
+        public void AddReceipt(StoredReceipt receipt)
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                {
+                    db.Receipts.Add(receipt);
+                    db.SaveChanges();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The stored receipts, newest first.
+        /// </summary>
+        public List<StoredReceipt> LoadReceipts()
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                    return db.Receipts.OrderByDescending(r => r.SaleNr).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The stored print route; null before one was chosen.
+        /// </summary>
+        public PrinterChoice LoadPrinterChoice()
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                    return db.PrinterChoices.FirstOrDefault();
+            }
+        }
+
+        public void SavePrinterChoice(PrinterChoice choice)
+        {
+            lock (_guard)
+            {
+                using (var db = open())
+                using (var transaction = db.Database.BeginTransaction())
+                {
+                    db.PrinterChoices.ExecuteDelete();
+                    db.PrinterChoices.Add(choice);
+                    db.SaveChanges();
+                    transaction.Commit();
+                }
+            }
+        }
+
         private DataContext open()
         {
             if (_file == null)

@@ -9,8 +9,8 @@ namespace pelsalin
     /// <summary>
     /// Controller of InitPaycardPage: makes the blank card on the reader a paycard with a new
     /// number (the device's Nr * 1000000 + its next running card number), the config's first
-    /// edition and mandator, issued; records CardActivated and hands the card to onDone. A failed
-    /// write can be repeated with the card back on the reader.
+    /// edition and mandator, issued; records and sends CardActivated and hands the card to onDone.
+    /// A failed write can be repeated with the card back on the reader.
     /// </summary>
     public class InitPaycard : BaseView, IInitPaycard
     {
@@ -85,6 +85,7 @@ namespace pelsalin
                     UserID = _userId
                 }
             });
+            _ = DependencyService.Resolve<SendResultDataToServer>().Send();
             Platform.DeactivateNfc();
             _onDone(card);
         }

@@ -145,12 +145,16 @@ namespace pelsalin.Server
         }
 
         /// <summary>
-        /// A card not in the data is CardUnknown; a Valid card gets its webcharges that no stored
-        /// WebChargeState has booked yet, any other state none.
+        /// A card not in the data is Valid without webcharges when a stored CardActivated reports
+        /// it, else CardUnknown; a Valid card gets its webcharges that no stored WebChargeState has
+        /// booked yet, any other state none.
         /// </summary>
         private static PaycardWebchargesDto Webcharges(string cardUid)
         {
             CardEntry card = Data.Cards.FirstOrDefault(c => string.Equals(c.CardUid, cardUid, StringComparison.OrdinalIgnoreCase));
+            lock (Sync)
+                if (card == null && Stored.Any(r => string.Equals(r.Data.CardActivated?.CardUid, cardUid, StringComparison.OrdinalIgnoreCase)))
+                    card = new CardEntry { CardUid = cardUid };
             var answer = new PaycardWebchargesDto { ValidationState = card?.State ?? PaycardValidationStates.CardUnknown, Webcharges = new List<WebchargeDto>() };
             if (answer.ValidationState == PaycardValidationStates.Valid)
                 lock (Sync)

@@ -8,8 +8,9 @@ using Xamarin.Forms.Platform.Android;
 namespace pelsalin.Device
 {
     /// <summary>
-    /// One line per control, in the page's order: labels, entries and pickers (numbered per kind),
-    /// buttons with their state, images by file; hidden controls are left out, hidden buttons
+    /// One line per control, in the page's order: labels, entries, pickers and radio buttons
+    /// (numbered per kind), buttons with their state, images by file, a carousel's position and its
+    /// current item; hidden controls are left out, hidden buttons
     /// marked.
     /// </summary>
     public static class PageText
@@ -51,18 +52,26 @@ namespace pelsalin.Device
             if (element == null || element is VisualElement visual && !visual.IsVisible && !(element is Button))
                 yield break;
             yield return element;
+            // A carousel shows its current item through its item template.
+            if (element is CarouselView carousel && carousel.ItemTemplate != null && carousel.CurrentItem != null)
+            {
+                var item = (View)carousel.ItemTemplate.CreateContent();
+                item.BindingContext = carousel.CurrentItem;
+                foreach (Element inner in Elements(item))
+                    yield return inner;
+            }
             foreach (Element child in ((IElementController)element).LogicalChildren)
                 foreach (Element inner in Elements(child))
                     yield return inner;
         }
 
         /// <summary>
-        /// An entry's or picker's name: its placeholder or title, else the text of the label just
+        /// An entry's, picker's or radio button's name: its placeholder, title or content, else the text of the label just
         /// before it.
         /// </summary>
         public static string NameOf(VisualElement control)
         {
-            string own = (control as Entry)?.Placeholder ?? (control as Picker)?.Title;
+            string own = (control as Entry)?.Placeholder ?? (control as Picker)?.Title ?? (control as RadioButton)?.Content as string;
             if (!string.IsNullOrEmpty(own))
                 return own;
             Element page = control;
@@ -85,6 +94,10 @@ namespace pelsalin.Device
                 case Button button when !string.IsNullOrEmpty(button.Text) || button.ImageSource != null:
                     return "button [" + (string.IsNullOrEmpty(button.Text) ? FileOf(button.ImageSource) : button.Text) + "]"
                         + (button.IsVisible ? "" : " (hidden)") + Disabled(button);
+                case RadioButton radio:
+                    return "radio " + Next("radio", numbers) + " (" + NameOf(radio) + "): " + (radio.IsChecked ? "(x)" : "( )") + Disabled(radio);
+                case CarouselView carousel when carousel.ItemsSource is System.Collections.IList items:
+                    return "carousel: item " + (items.IndexOf(carousel.CurrentItem) + 1) + " of " + items.Count;
                 case Image image:
                     return "image: " + FileOf(image.Source);
                 case ActivityIndicator busy when busy.IsRunning:

@@ -114,6 +114,12 @@ namespace pelsalin.Device
                 case "pick":
                     problem = Fill<Picker>(rest, (picker, item) => picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => i.Equals(item, StringComparison.OrdinalIgnoreCase))));
                     break;
+                case "check":
+                    problem = Fill<RadioButton>(rest, (radio, value) => radio.IsChecked = true);
+                    break;
+                case "swipe":
+                    problem = OnMainUser(() => Swipe(rest), "no carousel item to the " + rest);
+                    break;
                 case "answer":
                     problem = OnMainUser(() => Answer(rest), "no dialog button " + rest);
                     break;
@@ -144,7 +150,7 @@ namespace pelsalin.Device
                     AppProcess.End();
                     break;
                 default:
-                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit";
+                    problem = "commands: press <button>, type <entry> <text>, pick <picker> <item>, check <radio>, swipe left|right, answer <button>, grant, deny, tap <card file>, lift, scan <text>, back, show, quit";
                     break;
             }
             Idle();
@@ -199,6 +205,23 @@ namespace pelsalin.Device
                 set(control, value);
                 return true;
             }, "no " + typeof(T).Name.ToLowerInvariant() + " " + parts[0]);
+        }
+
+        /// <summary>
+        /// Swipes the carousel: left shows the next item, right the one before.
+        /// </summary>
+        private static bool Swipe(string direction)
+        {
+            CarouselView carousel = Find<CarouselView>(c => c.ItemsSource is System.Collections.IList);
+            if (carousel == null)
+                return false;
+            var items = (System.Collections.IList)carousel.ItemsSource;
+            int index = items.IndexOf(carousel.CurrentItem) + (direction == "left" ? 1 : direction == "right" ? -1 : 0);
+            if (index < 0 || index >= items.Count || direction != "left" && direction != "right")
+                return false;
+            carousel.Position = index;
+            carousel.CurrentItem = items[index];
+            return true;
         }
 
         private bool Answer(string button)

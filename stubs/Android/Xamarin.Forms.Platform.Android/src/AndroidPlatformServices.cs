@@ -11,6 +11,26 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
+    /// <summary>
+    /// The display's frames: while animations run, their tweeners get a signal on the main looper
+    /// every 16 ms.
+    /// </summary>
+    internal sealed class FrameTicker : Ticker
+    {
+        private Timer _timer;
+
+        protected override void EnableTimer()
+        {
+            _timer = new Timer(_ => new Handler(Looper.MainLooper).Post(() => SendSignals()), null, 16, 16);
+        }
+
+        protected override void DisableTimer()
+        {
+            _timer?.Dispose();
+            _timer = null;
+        }
+    }
+
     internal sealed class AndroidPlatformServices : IPlatformServices
     {
         public bool IsInvokeRequired
@@ -86,7 +106,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Ticker CreateTicker()
         {
-            throw new NotSupportedException("animations are not run on the device's text screen");
+            return new FrameTicker();
         }
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
