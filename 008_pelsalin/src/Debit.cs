@@ -42,6 +42,7 @@ namespace pelsalin
             StartReadingCardUiCmd = new UiCmd(Properties.Resources.btn_ReadCard, () => new ReadPaycard(Login.Session.User.Id, Login.Session.Id, card =>
             {
                 CurrentPaycard = card;
+                Message = null;
                 show();
             }, show));
             show();

@@ -51,7 +51,7 @@ namespace pelsalin
             get => _bluetooth == false;
             set
             {
-                if (value)
+                if (value && _bluetooth != false)
                     choose(false);
             }
         }
@@ -63,7 +63,7 @@ namespace pelsalin
             get => _bluetooth == true;
             set
             {
-                if (value)
+                if (value && _bluetooth != true)
                     choose(true);
             }
         }
