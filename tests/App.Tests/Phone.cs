@@ -48,6 +48,28 @@ namespace App.Tests
             return Do("type Server " + serverUri);
         }
 
+        /// <summary>
+        /// From the start: grants the permissions, fills and saves the settings of the sample
+        /// device for the server at serverUri; gives the screen on ConfigPage.
+        /// </summary>
+        public string SaveSettings(string serverUri)
+        {
+            Do("grant");
+            FillSettings(serverUri, ServerProcess.Qr);
+            Do("press Speichern");
+            return Do("wait == ConfigPage");
+        }
+
+        /// <summary>
+        /// SaveSettings, then downloads the config; gives the screen on LoginPage.
+        /// </summary>
+        public string DownloadConfig(string serverUri)
+        {
+            SaveSettings(serverUri);
+            Do("press Konfiguration laden");
+            return Do("wait == LoginPage");
+        }
+
         public void Dispose()
         {
             Phone.Command("quit");
@@ -57,7 +79,8 @@ namespace App.Tests
 
     /// <summary>
     /// The server stand-in (stubs/Server) as its own process on a free loopback port with a copy
-    /// of its sample data; disposing stops it and removes the copy.
+    /// of its sample data (changed by editData when given); disposing stops it and removes the
+    /// copy.
     /// </summary>
     public sealed class ServerProcess : IDisposable
     {
@@ -66,19 +89,36 @@ namespace App.Tests
         /// </summary>
         public const string Qr = "{\"deviceId\":\"PS-0001\",\"accountingPartnerId\":1001,\"apiKey\":\"k3Yd8Qm2Lp7Rt5Vx\",\"apiSecret\":\"s9Hf4Jw6Nc1Zb8Gq\"}";
 
-        private readonly Process _process;
+        private readonly string _dll = typeof(ServerProcess).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDll").Value;
         private readonly string _folder = Directory.CreateTempSubdirectory("server").FullName;
+        private Process _process;
 
-        public ServerProcess()
+        public ServerProcess(Func<string, string> editData = null)
         {
-            string dll = typeof(ServerProcess).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDll").Value;
-            File.Copy(Path.Combine(Path.GetDirectoryName(dll), "data.json"), Path.Combine(_folder, "data.json"));
+            string data = File.ReadAllText(Path.Combine(Path.GetDirectoryName(_dll), "data.json"));
+            File.WriteAllText(Path.Combine(_folder, "data.json"), editData == null ? data : editData(data));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            Start();
+        }
+
+        public int Port { get; }
+
+        /// <summary>
+        /// The server's address as the app takes it (InitialSettings' ServerUri).
+        /// </summary>
+        public string Uri => "http://127.0.0.1:" + Port + "/";
+
+        /// <summary>
+        /// Starts the server (again after Stop, with what it stored) and waits for its ping.
+        /// </summary>
+        public void Start()
+        {
+            _process?.Dispose();
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            start.ArgumentList.Add(dll);
+            start.ArgumentList.Add(_dll);
             start.ArgumentList.Add(Port.ToString());
             start.ArgumentList.Add(Path.Combine(_folder, "data.json"));
             _process = Process.Start(start);
@@ -105,13 +145,6 @@ namespace App.Tests
                 }
             }
         }
-
-        public int Port { get; }
-
-        /// <summary>
-        /// The server's address as the app takes it (InitialSettings' ServerUri).
-        /// </summary>
-        public string Uri => "http://127.0.0.1:" + Port + "/";
 
         public void Stop()
         {

@@ -64,10 +64,7 @@ namespace App.Tests
         {
             using var server = new ServerProcess();
             using var phone = new StartedPhone();
-            phone.Do("grant");
-            phone.FillSettings(server.Uri, ServerProcess.Qr);
-            phone.Do("press Speichern");
-            phone.Do("wait == ConfigPage");
+            phone.SaveSettings(server.Uri);
             Assert.Contains("box: LightGreen\n", phone.Do("wait box: LightGreen"));
 
             server.Stop();
