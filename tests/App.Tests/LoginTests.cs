@@ -127,13 +127,10 @@ namespace App.Tests
         private static void AssertSessions(JsonElement[] data, int sessions)
         {
             Assert.Equal(2 * sessions, data.Length);
-            for (int i = 0; i < data.Length; i++)
-            {
-                if (i > 0)
-                    Assert.True(data[i - 1].GetProperty("editedAt").GetInt64() < data[i].GetProperty("editedAt").GetInt64());
-                string id = data[i - i % 2].GetProperty("sessionStart").GetProperty("id").GetString();
-                Assert.Equal(id, data[i].GetProperty(i % 2 == 0 ? "sessionStart" : "sessionFinish").GetProperty("id").GetString());
-            }
+            long[] editedAt = data.Select(d => d.GetProperty("editedAt").GetInt64()).ToArray();
+            Assert.Equal(editedAt.Order(), editedAt);
+            for (int i = 0; i < data.Length; i += 2)
+                Assert.Equal(data[i].GetProperty("sessionStart").GetProperty("id").GetString(), data[i + 1].GetProperty("sessionFinish").GetProperty("id").GetString());
         }
     }
 }
