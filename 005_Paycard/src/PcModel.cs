@@ -28,6 +28,7 @@ namespace Paycard
             {
                 Id = new PcId(string.Copy(this.Id.Uid), string.Copy(this.Id.Number)),
                 IsInitialized = this.IsInitialized,
+                WasIssued = this.WasIssued,
                 WriteCounter = this.WriteCounter,
                 Credit = this.Credit,
                 DataVersion = this.DataVersion,

@@ -165,7 +165,6 @@ namespace pelsalin
         private PcModel write(PcModel card, bool create)
         {
             var next = (PcModel)card.Clone();
-            next.WasIssued = card.WasIssued;
             next.WriteCounter++;
             next.DataVersion = 3;
             next.Hash = next.CalcHash();

@@ -63,7 +63,6 @@ namespace pelsalin
             IsBusy = true;
             Message = Properties.Resources.txt_WritingCard;
             var next = (PcModel)_card.Clone();
-            next.WasIssued = _card.WasIssued;
             next.Credit += _webcharges.Sum(w => w.ChargeAmount);
             PcModel card;
             try

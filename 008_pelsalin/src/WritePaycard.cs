@@ -80,7 +80,6 @@ namespace pelsalin
                 IsBusy = true;
                 Message = Properties.Resources.txt_WritingCard;
                 var next = (PcModel)_card.Clone();
-                next.WasIssued = _card.WasIssued;
                 next.Credit -= _amount;
                 try
                 {

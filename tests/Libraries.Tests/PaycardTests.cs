@@ -43,6 +43,19 @@ namespace Libraries.Tests
         }
 
         [Fact]
+        public void CloneKeepsTheCardsStateForTheNextWrite()
+        {
+            var card = Card();
+            card.WasIssued = true;
+
+            var copy = (PcModel)card.Clone();
+
+            Assert.True(copy.WasIssued);
+            Assert.Equal(card, copy);
+            Assert.Equal(card.Credit, copy.Credit);
+        }
+
+        [Fact]
         public void DebitNeedsServerValidationAndPaymentNeedsIssue()
         {
             var card = Card();
