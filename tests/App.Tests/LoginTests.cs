@@ -93,7 +93,7 @@ namespace App.Tests
         /// <summary>
         /// On LoginPage: Anna with her password at the point of sale Bar; gives the screen.
         /// </summary>
-        private static string Login(StartedPhone phone)
+        internal static string Login(StartedPhone phone)
         {
             phone.Do("type Benutzer Anna");
             phone.Do("type Passwort 1234");
@@ -104,7 +104,7 @@ namespace App.Tests
         /// <summary>
         /// The result data the server holds, in arrival order.
         /// </summary>
-        private static JsonElement[] Uploaded(ServerProcess server)
+        internal static JsonElement[] Uploaded(ServerProcess server)
         {
             using var client = new HttpClient();
             string json = client.GetStringAsync(server.Uri + "api/shop/results").Result;
@@ -124,7 +124,7 @@ namespace App.Tests
         /// data is, in increasing EditedAt, the SessionStart and the SessionFinish of each of so
         /// many sessions.
         /// </summary>
-        private static void AssertSessions(JsonElement[] data, int sessions)
+        internal static void AssertSessions(JsonElement[] data, int sessions)
         {
             Assert.Equal(2 * sessions, data.Length);
             long[] editedAt = data.Select(d => d.GetProperty("editedAt").GetInt64()).ToArray();
