@@ -63,6 +63,35 @@ namespace pelsalin
             return waiting.Task;
         }
 
+        /// <summary>
+        /// Waits for the next card that can be read; a card that cannot be read is shown through
+        /// showError and the wait goes on. Null when the wait was stopped or the reader could not
+        /// start.
+        /// </summary>
+        public async Task<PcModel> NextCard(Action<string> showError)
+        {
+            while (true)
+            {
+                Task<PcModel> reading = null;
+                try
+                {
+                    reading = ReadCard();
+                    return await reading;
+                }
+                catch (TaskCanceledException)
+                {
+                    return null;
+                }
+                catch (Exception ex)
+                {
+                    showError(ex.Message);
+                    // Without a reading the reader could not start: there is nothing to wait for.
+                    if (reading == null)
+                        return null;
+                }
+            }
+        }
+
         public void StopReading()
         {
             Interlocked.Exchange(ref _waiting, null)?.TrySetCanceled();

@@ -45,27 +45,11 @@ namespace pelsalin
             var service = DependencyService.Resolve<PaycardService>();
             while (true)
             {
-                Task<PcModel> reading = null;
-                PcModel card;
-                try
-                {
-                    reading = service.ReadCard();
-                    card = await reading;
-                    IsBusy = true;
-                    Message = Properties.Resources.txt_ReadingCard;
-                }
-                catch (TaskCanceledException)
-                {
+                PcModel card = await service.NextCard(message => Message = message);
+                if (card == null)
                     return;
-                }
-                catch (Exception ex)
-                {
-                    Message = ex.Message;
-                    // Without a reading the reader could not start: there is nothing to wait for.
-                    if (reading == null)
-                        return;
-                    continue;
-                }
+                IsBusy = true;
+                Message = Properties.Resources.txt_ReadingCard;
 
                 if (!card.IsInitialized)
                 {

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Threading.Tasks;
 using Calletia.Aux;
 using Paycard;
 using Soldevo.RestServer.Contract.Shop;
@@ -53,27 +52,12 @@ namespace pelsalin
             PcModel written;
             while (true)
             {
-                Task<PcModel> reading = null;
-                try
-                {
-                    reading = service.ReadCard();
-                    var read = await reading;
-                    if (!read.Id.Equals(_card.Id))
-                    {
-                        Message = Properties.Resources.txt_WrongCard;
-                        continue;
-                    }
-                }
-                catch (TaskCanceledException)
-                {
+                var read = await service.NextCard(message => Message = message);
+                if (read == null)
                     return;
-                }
-                catch (Exception ex)
+                if (!read.Id.Equals(_card.Id))
                 {
-                    Message = ex.Message;
-                    // Without a reading the reader could not start: there is nothing to wait for.
-                    if (reading == null)
-                        return;
+                    Message = Properties.Resources.txt_WrongCard;
                     continue;
                 }
 
