@@ -14,9 +14,7 @@ namespace App.Tests
         public void TheSyncJobWithTheAppClosedDownloadsTheConfigUploadsTheResultsAndIsScheduledAgain()
         {
             using var server = new ServerProcess();
-            using var phone = new StartedPhone();
-            phone.DownloadConfig(server.Uri);
-            LoginTests.Login(phone);
+            using var phone = StartedPhone.LoggedIn(server);
             phone.Do("press Menü");
             phone.Do("quit");
 
@@ -24,7 +22,7 @@ namespace App.Tests
 
             Assert.Contains("notification 84: Konfiguration laden ", screen);
             Assert.Contains(": Fertig - ", screen);
-            LoginTests.AssertSessions(LoginTests.Uploaded(server), 1);
+            server.AssertSessions(1);
             // runjobs removed the job it ran; the downloaded config's wake time scheduled it anew.
             Assert.StartsWith("job 144 pelsalin.ProfiShopSyncJobService due ", phone.Do("jobs"));
 

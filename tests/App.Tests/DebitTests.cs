@@ -14,21 +14,21 @@ namespace App.Tests
         public void DebitWritesTheNewCreditToTheCardAndRecordsTheSale()
         {
             using var server = new ServerProcess();
-            using var phone = Cards.LoggedIn(server);
+            using var phone = StartedPhone.LoggedIn(server);
 
             string screen = Debit250(phone);
 
             Assert.StartsWith("== ReceiptPage", screen);
             Assert.Contains("Kartennummer             1000001\r\n" + Receipt, screen);
-            Assert.Equal("2 25.50 -2.50 23.00", Cards.Transaction(Cards.Results(server, "kartenTransaktion", 3).Last()));
-            Assert.Equal(1, Cards.Results(server, "sale", 1).Single().GetProperty("saleNr").GetInt32());
-            var pos = Cards.Results(server, "salePos", 1).Single();
+            Assert.Equal("2 25.50 -2.50 23.00", server.Transactions(3).Last());
+            Assert.Equal(1, server.Results("sale", 1).Single().GetProperty("saleNr").GetInt32());
+            var pos = server.Results("salePos", 1).Single();
             Assert.Equal(100, pos.GetProperty("artikelID").GetInt32());
             Assert.Equal(2.50m, pos.GetProperty("price").GetDecimal());
-            Assert.Contains(Receipt, Cards.Results(server, "saleReceipt", 1).Single().GetProperty("printoutPreview").GetString());
+            Assert.Contains(Receipt, server.Results("saleReceipt", 1).Single().GetProperty("printoutPreview").GetString());
 
             phone.Do("press Schließen");
-            screen = Cards.Read(phone, "card.json", null, "label: 23.00");
+            screen = phone.ReadCard("card.json", "label: 23.00");
             Assert.Contains("label: 1000001\n  label: Guthaben\n  label: 23.00\n", screen);
         }
 
@@ -36,7 +36,7 @@ namespace App.Tests
         public void AmountAboveTheCreditIsRefused()
         {
             using var server = new ServerProcess();
-            using var phone = Cards.LoggedIn(server);
+            using var phone = StartedPhone.LoggedIn(server);
             Charged(phone);
 
             foreach (string digit in new[] { "2", "5", "5", "1" })
@@ -52,7 +52,7 @@ namespace App.Tests
         public void ReceiptPrintsThroughThePrintServiceAndAPairedBluetoothPrinter()
         {
             using var server = new ServerProcess();
-            using var phone = Cards.LoggedIn(server);
+            using var phone = StartedPhone.LoggedIn(server);
             Directory.CreateDirectory(Path.Combine(phone.Phone.Root, "bluetooth"));
             File.WriteAllText(Path.Combine(phone.Phone.Root, "bluetooth/paired.json"), "[{\"name\":\"Counter\",\"address\":\"66:77:88:99:AA:BB\"}]");
             Debit250(phone);
@@ -92,8 +92,8 @@ namespace App.Tests
         /// </summary>
         private static void Charged(StartedPhone phone)
         {
-            Cards.Read(phone, "card.json", Cards.Blank("04A1B2C3D4E580"), "label: 0.00");
-            Cards.Read(phone, "card.json", null, "label: 25.50");
+            phone.ReadCard("card.json", "label: 0.00", "04A1B2C3D4E580");
+            phone.ReadCard("card.json", "label: 25.50");
         }
 
         /// <summary>

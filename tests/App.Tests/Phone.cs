@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.Json;
 using System.Threading;
 using Xunit;
 
@@ -68,6 +70,43 @@ namespace App.Tests
             SaveSettings(serverUri);
             Do("press Konfiguration laden");
             return Do("wait == LoginPage");
+        }
+
+        /// <summary>
+        /// On LoginPage: Anna with her password at the point of sale Bar; gives the screen once
+        /// DebitPage shows.
+        /// </summary>
+        public string LogIn()
+        {
+            Do("type Benutzer Anna");
+            Do("type Passwort 1234");
+            Do("pick Verkaufsstelle Bar (7)");
+            Do("press Anmelden");
+            return Do("wait == DebitPage");
+        }
+
+        /// <summary>
+        /// A phone on server with the downloaded config and Anna logged in at Bar (7): DebitPage.
+        /// </summary>
+        public static StartedPhone LoggedIn(ServerProcess server)
+        {
+            var phone = new StartedPhone();
+            phone.DownloadConfig(server.Uri);
+            Assert.StartsWith("== DebitPage", phone.LogIn());
+            return phone;
+        }
+
+        /// <summary>
+        /// Reads the card of file from DebitPage (first written as a blank DESFire card with
+        /// blankUid when given); waits for shown.
+        /// </summary>
+        public string ReadCard(string file, string shown, string blankUid = null)
+        {
+            if (blankUid != null)
+                File.WriteAllText(Path.Combine(Phone.Root, file), "{\"type\":\"desfire\",\"uid\":\"" + blankUid + "\"}");
+            Do("press Karte lesen");
+            Do("tap " + file);
+            return Do("wait " + shown);
         }
 
         public void Dispose()
@@ -144,6 +183,60 @@ namespace App.Tests
                     throw;
                 }
             }
+        }
+
+        /// <summary>
+        /// Holds the server (SIGSTOP) until Resume.
+        /// </summary>
+        public void Pause()
+        {
+            Process.Start("kill", "-STOP " + _process.Id).WaitForExit();
+        }
+
+        public void Resume()
+        {
+            Process.Start("kill", "-CONT " + _process.Id).WaitForExit();
+        }
+
+        /// <summary>
+        /// The data of the results the server holds, in arrival order; with member, the results'
+        /// values of it, once there are count of them (bounded wait).
+        /// </summary>
+        public JsonElement[] Results(string member = null, int count = 0)
+        {
+            using var client = new HttpClient();
+            for (int i = 1; ; i++)
+            {
+                var data = JsonDocument.Parse(client.GetStringAsync(Uri + "api/shop/results").Result).RootElement.EnumerateArray().Select(r => r.GetProperty("data"));
+                JsonElement[] found = (member == null ? data : data.Select(d => d.GetProperty(member)).Where(v => v.ValueKind != JsonValueKind.Null)).ToArray();
+                if (found.Length >= count || i == 100)
+                    return found;
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
+        /// The server's KartenTransaktion results, once there are count, as "type creditOld amount
+        /// creditNew".
+        /// </summary>
+        public string[] Transactions(int count)
+        {
+            return Results("kartenTransaktion", count).Select(t => string.Join(" ", t.GetProperty("type").GetInt32(), t.GetProperty("creditOld").GetDecimal().ToString("0.00", CultureInfo.InvariantCulture),
+                t.GetProperty("amount").GetDecimal().ToString("0.00", CultureInfo.InvariantCulture), t.GetProperty("creditNew").GetDecimal().ToString("0.00", CultureInfo.InvariantCulture))).ToArray();
+        }
+
+        /// <summary>
+        /// The server holds, in increasing EditedAt, the SessionStart and the SessionFinish of each
+        /// of so many sessions.
+        /// </summary>
+        public void AssertSessions(int sessions)
+        {
+            JsonElement[] data = Results();
+            Assert.Equal(2 * sessions, data.Length);
+            long[] editedAt = data.Select(d => d.GetProperty("editedAt").GetInt64()).ToArray();
+            Assert.Equal(editedAt.Order(), editedAt);
+            for (int i = 0; i < data.Length; i += 2)
+                Assert.Equal(data[i].GetProperty("sessionStart").GetProperty("id").GetString(), data[i + 1].GetProperty("sessionFinish").GetProperty("id").GetString());
         }
 
         public void Stop()
