@@ -205,9 +205,16 @@ namespace Android.OS
             }
             catch (InvalidOperationException)
             {
+                // Work posted after Quit never runs, as in an ended process. It is kept rather
+                // than dropped since the .NET process goes on: a dropped await continuation would
+                // leave its failed task to the finalizer, which reports it as unobserved to the
+                // handlers of the apps started later.
+                NeverRun.Add(action);
                 return false;
             }
         }
+
+        private static readonly ConcurrentBag<Action> NeverRun = new ConcurrentBag<Action>();
 
         public sealed class MessageQueue
         {
