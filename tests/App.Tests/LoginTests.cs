@@ -47,7 +47,10 @@ namespace App.Tests
             phone.Do("press Menü");
             phone.LogIn();
 
+            // The paused server holds the upload, so UnloadPage stays until it answers.
+            server.Pause();
             Assert.StartsWith("== UnloadPage", phone.Do("press Beenden"));
+            server.Resume();
 
             Assert.True(SpinWait.SpinUntil(() => phone.Phone.Closed, TimeSpan.FromSeconds(10)));
             server.AssertSessions(2);
