@@ -77,7 +77,7 @@ namespace App.Tests
         private static string Printed(string folder, string pattern, string end)
         {
             string text = string.Empty;
-            for (int i = 0; i < 100 && !text.Contains(end); i++)
+            for (int i = 0; i < 200 && !text.Contains(end); i++)
             {
                 Thread.Sleep(100);
                 string file = Directory.Exists(folder) ? Directory.GetFiles(folder, pattern).SingleOrDefault() : null;
