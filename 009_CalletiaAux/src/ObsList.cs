@@ -17,9 +17,6 @@ namespace Calletia.Aux
 
         public new void Clear()
         {
-            // base.Clear() already calls the ClearItems override, so ItemsCleared is raised twice
-            // per Clear call.
-            base.Clear();
             ClearItems();
         }
 

@@ -120,6 +120,7 @@ namespace Calletia.Aux
 
         public bool HistoryExists()
         {
+            InstallerHistoryFile.Refresh();
             return InstallerHistoryFile.Exists;
         }
 

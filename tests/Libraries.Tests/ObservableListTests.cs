@@ -22,7 +22,7 @@ namespace Libraries.Tests
             list.RemoveAt(0);
             list.Clear();
 
-            Assert.Equal(new[] { "ins 0a1", "ins 1b2", "ins 2c3", "set 1BB", "rem 02", "clr 0" }, events.GetRange(0, 6));
+            Assert.Equal(new[] { "ins 0a1", "ins 1b2", "ins 2c3", "set 1BB", "rem 02", "clr 0" }, events);
             Assert.Empty(list);
         }
     }

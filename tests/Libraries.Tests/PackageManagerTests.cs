@@ -30,22 +30,22 @@ namespace Libraries.Tests
         [Fact]
         public void HistoryKeepsInstalledVersionsAndOnlyNewerFilesAreNeeded()
         {
-            var writer = new PackageManager(new RecordingLogger(), _dir, _dir);
+            var pm = new PackageManager(new RecordingLogger(), _dir, _dir);
+            pm.ReadHistoryFile();
             var p = new InstallPackage(4);
             var s = new InstallSoftware(1, p);
             s.Versions.AddRange(new[] { Version(s, 1, true), Version(s, 3, true), Version(s, 5, false) });
             p.Softwares.Add(s);
-            writer.PackageHistory = new List<InstallPackage> { p };
-            writer.WriteHistoryFile();
+            pm.PackageHistory = new List<InstallPackage> { p };
+            pm.WriteHistoryFile();
 
-            var reader = new PackageManager(new RecordingLogger(), _dir, _dir);
-            reader.ReadHistoryFile();
-            var read = reader.PackageHistory.Single().Softwares.Single().Versions;
+            pm.ReadHistoryFile();
+            var read = pm.PackageHistory.Single().Softwares.Single().Versions;
             Assert.Equal(new[] { 1, 3 }, read.Select(v => v.Id));
             Assert.Equal(new DateTime(2024, 5, 3, 10, 0, 0), read[1].Datetime);
 
             var files = new List<FileInfo> { Package("04_01_0004_i"), Package("04_01_0002_i"), Package("04_01_0003") };
-            var needed = reader.EvaluateRemotePackageList(files, reader.InstallerHistoryFile);
+            var needed = pm.EvaluateRemotePackageList(files, pm.InstallerHistoryFile);
 
             Assert.Equal(new[] { Package("04_01_0004_i").Name }, needed.Select(f => f.Name));
         }
