@@ -127,10 +127,16 @@ namespace pelsalin.Device
                     }, "no button " + rest);
                     break;
                 case "type":
-                    problem = Fill<Entry>(rest, (entry, text) => entry.Text = text);
+                    problem = Fill<Entry>(rest, (entry, text) => (entry.Text = text) != null);
                     break;
                 case "pick":
-                    problem = Fill<Picker>(rest, (picker, item) => picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => i.Equals(item, StringComparison.OrdinalIgnoreCase))));
+                    problem = Fill<Picker>(rest, (picker, item) =>
+                    {
+                        int index = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => i.Equals(item, StringComparison.OrdinalIgnoreCase)));
+                        if (index >= 0)
+                            picker.SelectedIndex = index;
+                        return index >= 0;
+                    });
                     break;
                 case "check":
                     problem = Fill<RadioButton>(rest, (radio, value) => radio.IsChecked = true);
@@ -241,23 +247,27 @@ namespace pelsalin.Device
 
         /// <summary>
         /// rest: "&lt;index or name&gt; &lt;value&gt;"; the control of that 1-based index among the
-        /// visible ones of its kind, or whose name (PageText.NameOf) starts with the word.
+        /// visible ones of its kind, or whose name (PageText.NameOf) starts with the word. set gives
+        /// false when the control has no such value.
         /// </summary>
-        private string Fill<T>(string rest, Action<T, string> set) where T : VisualElement
+        private string Fill<T>(string rest, Func<T, string, bool> set) where T : VisualElement
         {
             string[] parts = rest.Split(' ', 2);
             string value = parts.Length > 1 ? parts[1] : string.Empty;
-            return OnMainUser(() =>
+            string problem = null;
+            OnMainUser(() =>
             {
                 T[] controls = PageText.Elements(Application.Current?.MainPage).OfType<T>().Where(c => c.IsVisible && c.IsEnabled).ToArray();
                 T control = int.TryParse(parts[0], out int index) && index > 0 && index <= controls.Length
                     ? controls[index - 1]
                     : controls.FirstOrDefault(c => PageText.NameOf(c).StartsWith(parts[0], StringComparison.OrdinalIgnoreCase));
                 if (control == null)
-                    return false;
-                set(control, value);
+                    problem = "no " + typeof(T).Name.ToLowerInvariant() + " " + parts[0];
+                else if (!set(control, value))
+                    problem = "no item " + value;
                 return true;
-            }, "no " + typeof(T).Name.ToLowerInvariant() + " " + parts[0]);
+            }, null);
+            return problem;
         }
 
         /// <summary>

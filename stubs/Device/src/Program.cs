@@ -1,6 +1,8 @@
 // Stands in for the phone's user at the host: the device folder from the command line, commands typed on standard input.
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 
 namespace pelsalin.Device
 {
@@ -17,9 +19,26 @@ namespace pelsalin.Device
             bool closed = args.Contains("--closed");
             var phone = new Phone(args.FirstOrDefault(a => a != "--closed") ?? "device");
             Console.WriteLine(closed ? phone.Screen() : phone.Start());
-            string line;
-            while ((closed || !phone.Closed) && (line = Console.ReadLine()) != null)
+            // Input is read on a thread of its own, so an app that closes by itself ends the host
+            // without waiting for the next line.
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
             {
+                string read;
+                while ((read = Console.ReadLine()) != null)
+                    lines.Add(read);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            while (closed || !phone.Closed)
+            {
+                if (!lines.TryTake(out string line, 100))
+                {
+                    if (lines.IsCompleted)
+                        break;
+                    if (!closed && phone.Closed)
+                        Console.WriteLine(phone.Screen());
+                    continue;
+                }
                 if (line.Trim().Length == 0)
                     continue;
                 Console.WriteLine("> " + line);
