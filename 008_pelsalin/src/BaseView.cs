@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Calletia.Aux;
 using Xamarin.Forms;
 
@@ -105,6 +106,29 @@ namespace pelsalin
         public IUiCommand NfcSettingsUiCmd { get; }
 
         public IUiCommand StartReadingCardUiCmd { get; protected set; }
+
+        /// <summary>
+        /// Writes a paycard (PaycardService's Init or Write) while busy, with the writing message;
+        /// gives the written card, or null with the error as the message.
+        /// </summary>
+        protected async Task<Paycard.PcModel> writeCard(Func<PaycardService, Task<Paycard.PcModel>> write)
+        {
+            IsBusy = true;
+            Message = Properties.Resources.txt_WritingCard;
+            try
+            {
+                return await write(DependencyService.Resolve<PaycardService>());
+            }
+            catch (Exception ex)
+            {
+                Message = ex.Message;
+                return null;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
 
         /// <summary>
         /// Sets a bound property and announces the change.

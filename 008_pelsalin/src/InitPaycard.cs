@@ -54,22 +54,9 @@ namespace pelsalin
             if (IsBusy)
                 return;
 
-            IsBusy = true;
-            Message = Properties.Resources.txt_WritingCard;
-            PcModel card;
-            try
-            {
-                card = await DependencyService.Resolve<PaycardService>().Init(_card);
-            }
-            catch (Exception ex)
-            {
-                Message = ex.Message;
+            PcModel card = await writeCard(paycards => paycards.Init(_card));
+            if (card == null)
                 return;
-            }
-            finally
-            {
-                IsBusy = false;
-            }
 
             DependencyService.Resolve<DataService>().AddResult(new ProfiShopResultDataDto
             {

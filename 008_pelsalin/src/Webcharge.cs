@@ -60,24 +60,11 @@ namespace pelsalin
             if (IsBusy || _webcharges.Count == 0)
                 return;
 
-            IsBusy = true;
-            Message = Properties.Resources.txt_WritingCard;
             var next = (PcModel)_card.Clone();
             next.Credit += _webcharges.Sum(w => w.ChargeAmount);
-            PcModel card;
-            try
-            {
-                card = await DependencyService.Resolve<PaycardService>().Write(next);
-            }
-            catch (Exception ex)
-            {
-                Message = ex.Message;
+            PcModel card = await writeCard(paycards => paycards.Write(next));
+            if (card == null)
                 return;
-            }
-            finally
-            {
-                IsBusy = false;
-            }
 
             var data = DependencyService.Resolve<DataService>();
             var now = DateTime.Now;

@@ -61,24 +61,12 @@ namespace pelsalin
                     continue;
                 }
 
-                IsBusy = true;
-                Message = Properties.Resources.txt_WritingCard;
                 var next = (PcModel)_card.Clone();
                 next.Credit -= _amount;
-                try
-                {
-                    written = await service.Write(next);
-                    break;
-                }
-                catch (Exception ex)
-                {
-                    Message = ex.Message;
+                written = await writeCard(paycards => paycards.Write(next));
+                if (written == null)
                     return;
-                }
-                finally
-                {
-                    IsBusy = false;
-                }
+                break;
             }
 
             Platform.DeactivateNfc();
