@@ -127,7 +127,11 @@ namespace pelsalin.Device
                     }, "no button " + rest);
                     break;
                 case "type":
-                    problem = Fill<Entry>(rest, (entry, text) => (entry.Text = text) != null);
+                    problem = Fill<Entry>(rest, (entry, text) =>
+                    {
+                        entry.Text = text;
+                        return true;
+                    });
                     break;
                 case "pick":
                     problem = Fill<Picker>(rest, (picker, item) =>
