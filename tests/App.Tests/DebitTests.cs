@@ -56,6 +56,8 @@ namespace App.Tests
             Directory.CreateDirectory(Path.Combine(phone.Phone.Root, "bluetooth"));
             File.WriteAllText(Path.Combine(phone.Phone.Root, "bluetooth/paired.json"), "[{\"name\":\"Counter\",\"address\":\"66:77:88:99:AA:BB\"}]");
             Debit250(phone);
+            for (int i = 0; i < 200 && phone.Do("show").Contains(" busy\n"); i++)
+                Thread.Sleep(100);
 
             phone.Do("press Drucken");
             Assert.Contains("label: Gedruckt\n", phone.Do("wait label: Gedruckt"));

@@ -174,7 +174,7 @@ namespace pelsalin.Device
                     break;
                 case "wait":
                     if (!WaitFor(rest))
-                        problem = "not shown within " + WaitSeconds + " s: " + rest;
+                        problem = "not shown within " + WaitSeconds + " s";
                     break;
                 case "show":
                     break;
