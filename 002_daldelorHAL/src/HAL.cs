@@ -104,15 +104,22 @@ namespace daldelor.HAL
             if (_filepatterns != null)
             {
                 foreach(string pattern in _filepatterns)
-                    regexPatterns.Add("^" + Regex.Escape(pattern).Replace("\\*", ".*") + "$");
+                    regexPatterns.Add("^" + Regex.Escape(pattern).Replace("\\*", ".*"));
             }
             
             // scan all assemblies of the AppDomain
             foreach (Assembly aAssembly in AppDomain.CurrentDomain.GetAssemblies())
             {
+                // Guards against registering the same assembly twice across scans or patterns.
+                if (loadedAssemblies.Contains(aAssembly))
+                    continue;
+
                 // Without patterns, every assembly in the AppDomain is scanned.
                 if (regexPatterns.Count == 0)
+                {
+                    loadedAssemblies.Add(aAssembly);
                     ScanForDrivers(aAssembly);
+                }
                 else
                 {
                     foreach (string aPattern in regexPatterns)
@@ -134,10 +141,14 @@ namespace daldelor.HAL
 
                         string filename = Path.GetFileName(path);
 
-                        // An assembly that matches several patterns is scanned once per match, so
-                        // its drivers can be registered more than once.
-                        if (Regex.IsMatch(filename, aPattern))
+                        // Patterns act as case-insensitive filename prefixes, as on the desktop;
+                        // an assembly that matches several patterns is scanned once.
+                        if (Regex.IsMatch(filename, aPattern, RegexOptions.IgnoreCase))
+                        {
+                            loadedAssemblies.Add(aAssembly);
                             ScanForDrivers(aAssembly);
+                            break;
+                        }
                     } // forech
                 }
             }
@@ -308,7 +319,11 @@ namespace daldelor.HAL
         {
             // Returns a fresh instance of the winning driver's type, separate from the registered
             // one.
-            T t = CreateInstance(GetBest<T>().GetType()) as T;
+            // Without a registered driver of that type there is nothing to create.
+            T best = GetBest<T>();
+            if (best == null)
+                return null;
+            T t = CreateInstance(best.GetType()) as T;
             if (t != null)
                 onLog(LogLevel.Info, "Created new " + typeof(T).Name, "GetBestNew");
 

@@ -69,20 +69,21 @@ namespace daldelor.Logging
                     logFiles[i] = String.Format(_filename, i);
                 }
 
+                //close writer
+                if (_logTextWriter != null)
+                {
+                    // The current file is held open by the writer, so it is closed before the
+                    // last file (the current one with a count of 1) is deleted and the others
+                    // are renamed.
+                    _logTextWriter.Close();
+                    _logTextWriter = null;
+                }
+
                 //delete last
 
                 if (File.Exists(logFiles[_maxLogFileCount - 1]))
                 {
                     File.Delete(logFiles[_maxLogFileCount - 1]);
-                }
-
-                //close writer
-                if (_logTextWriter != null)
-                {
-                    // The current file is held open by the writer, so it is closed before the
-                    // files are renamed.
-                    _logTextWriter.Close();
-                    _logTextWriter = null;
                 }
 
                 //rename remaining
@@ -143,6 +144,11 @@ namespace daldelor.Logging
             {
                 lock (_guard)
                 {
+                    // A Dispose that ran while this call waited for the lock leaves no file to
+                    // open again.
+                    if (_isDisposed)
+                        return;
+
                     string formattedLogEntry = FormatLogLine(eventArgs);
 
                     // The first write opens the file lazily. The size is taken from an existing
@@ -212,8 +218,13 @@ namespace daldelor.Logging
 
             if (disposing)
             {
-                var tmpWriter = _logTextWriter;
-                _logTextWriter = null;
+                TextWriter tmpWriter;
+                // Taken under the lock, so a write in progress ends before its writer is closed.
+                lock (_guard)
+                {
+                    tmpWriter = _logTextWriter;
+                    _logTextWriter = null;
+                }
 
                 if (tmpWriter != null)
                 {

@@ -29,6 +29,7 @@ namespace Paycard
                 Id = new PcId(string.Copy(this.Id.Uid), string.Copy(this.Id.Number)),
                 IsInitialized = this.IsInitialized,
                 WasIssued = this.WasIssued,
+                Currency = this.Currency,
                 WriteCounter = this.WriteCounter,
                 Credit = this.Credit,
                 DataVersion = this.DataVersion,
@@ -61,6 +62,7 @@ namespace Paycard
         }
         #endregion
 
+        private PcId _id;
         private decimal _credit;
         private byte[] _hash;
         private bool _isValidated;
@@ -141,6 +143,14 @@ namespace Paycard
         }
 
         /// <summary>
+        /// Equal paycards have equal ids, so the id's hash code serves.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return Id.GetHashCode();
+        }
+
+        /// <summary>
         /// Triggert a propertychanged event an log cause excptions 
         /// </summary>
         /// <param name="prop">Property name</param>
@@ -205,7 +215,15 @@ namespace Paycard
         /// <summary>
         /// the id (uid and card number)
         /// </summary>
-        public PcId Id { get; set; }
+        public PcId Id
+        {
+            get { return _id; }
+            set
+            {
+                _id = value;
+                _isValidated = false;
+            }
+        }
         /// <summary>
         /// Indicates if card was ever issued
         /// </summary>
@@ -351,6 +369,7 @@ namespace Paycard
                 if (value != _credit)
                 {
                     _credit = value;
+                    _isValidated = false;
                     onPropertyChanged("Credit");
                 }
             }
@@ -370,6 +389,7 @@ namespace Paycard
             set
             {
                 this._hash = value;
+                _isValidated = false;
                 if (this._hash == null || this._hash.Length != 16)
                     _hash = new byte[16];
             }

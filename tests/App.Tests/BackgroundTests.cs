@@ -70,6 +70,8 @@ namespace App.Tests
             Assert.Contains("button [icon_1.png]", phone.Do("show"));
             phone.Do("press Beenden");
             Assert.True(SpinWait.SpinUntil(() => phone.Phone.Closed, TimeSpan.FromSeconds(10)));
+            // The service of the ended app, still in the process, knows the switch is applied.
+            Assert.Equal(1, Xamarin.Forms.DependencyService.Resolve<pelsalin.IAppCustomizationService>().ActiveCustomizationId);
             Assert.Contains("button [icon_1.png]", phone.Phone.Start());
         }
 

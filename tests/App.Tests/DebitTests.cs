@@ -73,6 +73,17 @@ namespace App.Tests
             Assert.EndsWith("\x1D\x56\x01", sent);
         }
 
+        [Fact]
+        public void ThePrintServicePrintsTheLastLineOfATextWithoutAClosingLinefeed()
+        {
+            using var phone = new StartedPhone();
+            phone.Do("grant");
+
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Xamarin.Forms.DependencyService.Resolve<pelsalin.IPrintService>().Print("Summe 2.50\nDanke"));
+
+            Assert.Contains("(Danke) Tj", Printed(Path.Combine(phone.Phone.Root, "print"), "*.pdf", "(Danke) Tj"));
+        }
+
         /// <summary>
         /// The text (Latin-1) of the file matching pattern in folder once it holds end (bounded wait).
         /// </summary>

@@ -29,6 +29,25 @@ namespace App.Tests
         }
 
         [Fact]
+        public void APermissionTheSystemDoesNotDefineStillLeadsToThePermissionRequest()
+        {
+            // The installed manifest asks for a permission of a newer Android than the phone's.
+            string manifest = Path.Combine(System.AppContext.BaseDirectory, "AndroidManifest.xml");
+            string installed = File.ReadAllText(manifest);
+            const string internet = "<uses-permission android:name=\"android.permission.INTERNET\" />";
+            File.WriteAllText(manifest, installed.Replace(internet, internet + "<uses-permission android:name=\"android.permission.BLUETOOTH_CONNECT\" />"));
+            try
+            {
+                using var phone = new StartedPhone();
+                Assert.Contains("permission request: android.permission.CAMERA", phone.Screen);
+            }
+            finally
+            {
+                File.WriteAllText(manifest, installed);
+            }
+        }
+
+        [Fact]
         public void RefusedPermissionShowsTheDialogThenTheSettingsAndCloses()
         {
             using var phone = new StartedPhone();

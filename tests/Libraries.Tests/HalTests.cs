@@ -29,6 +29,7 @@ namespace Libraries.Tests
         public void GetBestPicksHighestInterfaceVersionOfRegisteredDrivers()
         {
             Assert.Null(HAL.GetBest<IDeviceType>());
+            Assert.Null(HAL.GetBestNew<IDeviceType>());
 
             Assert.True(HAL.Register<TestDeviceV1>());
             Assert.True(HAL.Register<TestDeviceV2>());

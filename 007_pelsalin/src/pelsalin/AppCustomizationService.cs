@@ -107,6 +107,7 @@ namespace pelsalin
                 // change.
                 Application.Context.PackageManager.SetComponentEnabledSetting(currentAlias, ComponentEnabledState.Disabled, ComponentEnableOption.DontKillApp);
                 Application.Context.PackageManager.SetComponentEnabledSetting(pendingAlias, ComponentEnabledState.Enabled, ComponentEnableOption.DontKillApp);
+                _activeAlias = candidateAlias;
             }
             _pendingAlias = null;
         }

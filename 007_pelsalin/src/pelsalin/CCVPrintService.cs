@@ -28,6 +28,8 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
     private ComponentName _name;
 
+    private bool _isBound;
+
     public bool IsConnected => _messenger != null;
 
     public CCVPrintService() : base()
@@ -77,12 +79,14 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
             return true;
         }
 
-        return Application.Context.BindService(GetServiceIntent(), this, Android.Content.Bind.AutoCreate);
+        return _isBound = Application.Context.BindService(GetServiceIntent(), this, Android.Content.Bind.AutoCreate);
     }
 
     public void Unbind()
     {
-        if (!IsConnected)
+        // The service stays bound before its connection callback and after a disconnect, so the
+        // binding is released even when not connected.
+        if (!_isBound)
         {
             return;
         }
@@ -97,6 +101,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
         }
 
         Application.Context.UnbindService(this);
+        _isBound = false;
     }
 
     /// <summary>
@@ -175,8 +180,8 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     byte[] CreatePdf(LinearLayout pageLayout)
     {
         // Measure receives raw ints rather than MeasureSpec values, so the layout is measured
-        // against 256 and 1024 as given; the page is laid out at a fixed 256 x 1024 px, and
-        // content below 1024 px is not drawn.
+        // against 256 and 1024 as given; the page is laid out at a fixed 256 x 1024 px, scaled
+        // onto the page's points below, and content below 1024 px is not drawn.
         pageLayout.Measure(PAPER_WIDTH_PX, 1024);
         pageLayout.Layout(0, 0, PAPER_WIDTH_PX, 1024);
 
@@ -191,12 +196,16 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
         // Only one page is ever produced, so the whole receipt must fit the fixed layout height.
         PdfDocument.Page page = pdfDocument.StartPage(1);
+        // The page canvas counts in points (1/72 in): 256 px become the 2244 mils of the width.
+        float scale = PAPER_WIDTH_MILS * 72f / 1000f / PAPER_WIDTH_PX;
+        page.Canvas.Scale(scale, scale);
         pageLayout.Draw(page.Canvas);
         pdfDocument.FinishPage(page);
 
         using (var stream = new MemoryStream())
         {
             pdfDocument.WriteTo(stream);
+            pdfDocument.Close();
             return stream.ToArray();
         }
     }
@@ -210,6 +219,9 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
         // CRLF is folded to a single LF first so that each line break ends exactly one row; a lone
         // CR is kept and drawn as a normal character.
         escReceipt = escReceipt.Replace("\r\n", new(LINEFEED, 1));
+        // A final line without its linefeed still ends a row.
+        if (escReceipt.Length > 0 && escReceipt[escReceipt.Length - 1] != LINEFEED)
+            escReceipt += LINEFEED;
 
         bool isBold = false;
         bool isUnderline = false;
@@ -307,8 +319,6 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
             }
         }
 
-        // Text after the last linefeed stays in the buffer or in an unadded row, so a receipt
-        // should end with a linefeed for its final line to print.
         return l;
 
     }
@@ -371,7 +381,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
         if (underlined)
         {
-            textView.PaintFlags = PaintFlags.UnderlineText;
+            textView.PaintFlags |= PaintFlags.UnderlineText;
         }
 
         // Double height doubles the pixel size from 8 to 16 px; the scale below then narrows it to

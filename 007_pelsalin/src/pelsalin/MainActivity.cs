@@ -539,12 +539,14 @@ namespace pelsalin
                     PackageInfoFlags.Permissions);
                 foreach(var requestedPermission in packageInfo.RequestedPermissions)
                 {
-                    var permissionInfo = Android.App.Application.Context.ApplicationContext.PackageManager.GetPermissionInfo(requestedPermission, PackageInfoFlags.MetaData);
                     // Permissions already granted are not asked again; if none are denied the
                     // callback runs at once with an empty list.
                     var ret = CheckSelfPermission(requestedPermission);
                     try
                     {
+                        // Only the log needs the lookup, which throws for a permission this OS
+                        // version does not define.
+                        var permissionInfo = Android.App.Application.Context.ApplicationContext.PackageManager.GetPermissionInfo(requestedPermission, PackageInfoFlags.MetaData);
                         Log.OnLog(LogLevel.Info, $"{requestedPermission} {ret} {permissionInfo.Protection} {permissionInfo.ProtectionFlags} ", callsite);
                     }
                     catch { }

@@ -48,6 +48,13 @@ namespace Android.Graphics
         {
             Lines.Add(text ?? string.Empty);
         }
+
+        /// <summary>
+        /// The lines keep their order and text at any scale.
+        /// </summary>
+        public void Scale(float sx, float sy)
+        {
+        }
     }
 }
 
@@ -68,6 +75,11 @@ namespace Android.Graphics.Pdf
 
         public void FinishPage(Page page)
         {
+        }
+
+        public void Close()
+        {
+            _page = null;
         }
 
         public void WriteTo(Stream output)
