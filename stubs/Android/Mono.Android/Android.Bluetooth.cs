@@ -15,7 +15,9 @@ namespace Android.Bluetooth
 
     /// <summary>
     /// The simulated phone's Bluetooth adapter. Its bonded devices are listed in
-    /// bluetooth/paired.json under Device.Root: [{"name": "...", "address": "00:11:22:33:44:55"}].
+    /// bluetooth/paired.json under Device.Root: [{"name": "...", "address": "00:11:22:33:44:55"}];
+    /// an optional "link" is "off" (the printer is off or out of range) or "drops" (the link drops
+    /// at the first write).
     /// </summary>
     public sealed class BluetoothAdapter
     {
@@ -32,7 +34,8 @@ namespace Android.Bluetooth
                     return new List<BluetoothDevice>();
                 using (JsonDocument paired = JsonDocument.Parse(File.ReadAllText(path)))
                     return paired.RootElement.EnumerateArray()
-                        .Select(d => new BluetoothDevice(d.GetProperty("name").GetString(), d.GetProperty("address").GetString()))
+                        .Select(d => new BluetoothDevice(d.GetProperty("name").GetString(), d.GetProperty("address").GetString(),
+                            d.TryGetProperty("link", out JsonElement link) ? link.GetString() : null))
                         .ToList();
             }
         }
@@ -40,15 +43,18 @@ namespace Android.Bluetooth
 
     public sealed class BluetoothDevice
     {
-        internal BluetoothDevice(string name, string address)
+        internal BluetoothDevice(string name, string address, string link)
         {
             Name = name;
             Address = address;
+            Link = link;
         }
 
         public string Name { get; }
 
         public string Address { get; }
+
+        internal string Link { get; }
 
         public Bond BondState
         {
@@ -64,6 +70,7 @@ namespace Android.Bluetooth
     /// <summary>
     /// A connection to a paired printer: what is written is appended to
     /// bluetooth/&lt;address with '-'&gt;.prn under Device.Root; the printer sends nothing back.
+    /// A printer that is off cannot be connected; a link that drops fails each write.
     /// </summary>
     public sealed class BluetoothSocket
     {
@@ -82,7 +89,10 @@ namespace Android.Bluetooth
 
         public void Connect()
         {
-            OutputStream = new FileStream(Device.PathOf("bluetooth/" + _device.Address.Replace(':', '-') + ".prn"), FileMode.Append);
+            if (_device.Link == "off")
+                throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
+            OutputStream = _device.Link == "drops" ? new DroppedStream()
+                : new FileStream(Device.PathOf("bluetooth/" + _device.Address.Replace(':', '-') + ".prn"), FileMode.Append);
             InputStream = Stream.Null;
             IsConnected = true;
         }
@@ -91,6 +101,14 @@ namespace Android.Bluetooth
         {
             OutputStream?.Dispose();
             IsConnected = false;
+        }
+
+        private sealed class DroppedStream : MemoryStream
+        {
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                throw new Java.IO.IOException("Broken pipe");
+            }
         }
     }
 }
