@@ -98,13 +98,20 @@ namespace Calletia.HAL
 
         /// <summary>
         /// Each print opens and closes its own connection, so the port must be closed beforehand or
-        /// OpenComPort throws; a failed open returns false here and Send then meets a null port.
+        /// OpenComPort throws; a failed open returns false here and Send then reports the port not
+        /// open. The port is closed even when Send throws.
         /// </summary>
         public void Print(byte[] document)
 		{		
 			OpenComPort();
-			Send(document);
-			CloseComPort();
+			try
+			{
+				Send(document);
+			}
+			finally
+			{
+				CloseComPort();
+			}
 		}
 		
 		///<summary>
@@ -113,7 +120,7 @@ namespace Calletia.HAL
 		/// <exception cref="ApplicationException">Port is null or not open or port not responding.</exception>
         public byte[] Send(byte[] data)
 		{
-            if (_port.IsConnected)
+            if (_port != null && _port.IsConnected)
             {
                 try
                 {
