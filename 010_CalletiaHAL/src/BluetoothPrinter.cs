@@ -174,9 +174,9 @@ namespace Calletia.HAL
             {
                 onLog(LogLevel.Error, ex.Message, functionName);
                 onLog(LogLevel.Error, ex.StackTrace, functionName);
-                // Clearing the field on failure lets a later call try again instead of hitting the
-                // already-opened check.
-                _port = null;
+                // Closing and clearing the port on failure lets a later call try again instead of
+                // hitting the already-opened check.
+                CloseComPort();
 
                 return false;
             }
@@ -249,7 +249,7 @@ namespace Calletia.HAL
 			    return false;
 			
             // Address is compared byte by byte, since arrays otherwise compare by reference.
-            if(temp._androidDevice == null) return false;
+            if(_androidDevice == null || temp._androidDevice == null) return false;
 
             if (!((System.Collections.IStructuralEquatable)_androidDevice.Address).Equals(temp._androidDevice.Address, System.Collections.StructuralComparisons.StructuralEqualityComparer)) return false;
 

@@ -55,9 +55,9 @@ namespace Calletia.HAL
 
         private List<BluetoothDevice> getPairedDevices()
         {
-            // DefaultAdapter is null on a device without Bluetooth, and this call would then
-            // throw.
-            var paired = Android.Bluetooth.BluetoothAdapter.DefaultAdapter.BondedDevices;
+            // DefaultAdapter is null on a device without Bluetooth, which then has no paired
+            // devices.
+            var paired = Android.Bluetooth.BluetoothAdapter.DefaultAdapter?.BondedDevices ?? new List<Android.Bluetooth.BluetoothDevice>();
             var devices = new List<BluetoothDevice>();
 
             foreach (var device in paired)
