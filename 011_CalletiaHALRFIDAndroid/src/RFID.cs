@@ -2799,7 +2799,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] pagebuffer = new byte[PageSize];
 
-                for (int i = FirstDataPage; i < LastDataPage; i++)
+                for (int i = FirstDataPage; i <= LastDataPage; i++)
                 {
                     mf.WritePage(i, pagebuffer);
                 }

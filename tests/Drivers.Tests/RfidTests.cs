@@ -87,6 +87,18 @@ namespace Drivers.Tests
         }
 
         [Fact]
+        public void NtagClearDataClearsTheWholeUserMemory()
+        {
+            Device.Tap("cleared.json", "{\"type\":\"ntag213\",\"uid\":\"04112233445567\"}");
+            byte[] full = Enumerable.Range(1, Rfid.MemorySize).Select(i => (byte)i).ToArray();
+            Assert.Equal(RfidResult.OperationSucceeded, Rfid.WriteData(Rfid.FirstDataPage, full));
+            Assert.Equal(RfidResult.OperationSucceeded, Rfid.ClearData());
+
+            Assert.Equal(RfidResult.OperationSucceeded, Rfid.ReadData(Rfid.FirstDataPage, full.Length, out byte[] read));
+            Assert.Equal(new byte[full.Length], read);
+        }
+
+        [Fact]
         public void MifareClassicBlockNeedsKeyA()
         {
             byte[] keyA = { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF };
