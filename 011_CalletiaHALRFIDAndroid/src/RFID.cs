@@ -907,6 +907,7 @@ namespace Calletia.HAL.RFID.Android
                             {
                                 return mf;
                             }
+                            mf.Close();
                         }
                         catch { }
                     }
@@ -2425,7 +2426,7 @@ namespace Calletia.HAL.RFID.Android
                 return false;
             }
 
-            if ((buffer[1] != 0x04) && (buffer[2] != 0x04) && (buffer[3] != 0x02))
+            if ((buffer[1] != 0x04) || (buffer[2] != 0x04) || (buffer[3] != 0x02))
             {
                 return false;
             }
