@@ -115,10 +115,10 @@ namespace Calletia.Aux
                 {
                     if (_weakRefs.ContainsKey(tyP))
                     {
-                        // The list must not change during this loop, so a failing weak handler is
-                        // cleared in place, not removed; ClearDeadReferences drops such entries
-                        // later.
-                        foreach (WeakReference wr in _weakRefs[tyP])
+                        // The loop runs over a copy, as a handler may subscribe or unsubscribe. A
+                        // failing weak handler is cleared in place, not removed;
+                        // ClearDeadReferences drops such entries later.
+                        foreach (WeakReference wr in _weakRefs[tyP].ToArray())
                             if (wr != null && wr.IsAlive && wr.Target != null)
                             {
                                 try
@@ -141,7 +141,7 @@ namespace Calletia.Aux
 
                 else
                 if (_d.ContainsKey(tyP))
-                    foreach (EventHandler<GenericEventArg<T>> eh in _d[tyP])
+                    foreach (EventHandler<GenericEventArg<T>> eh in _d[tyP].ToArray())
                         raise(eh, sender, data, useThreadPool);
 
             }

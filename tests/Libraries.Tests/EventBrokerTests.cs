@@ -43,5 +43,25 @@ namespace Libraries.Tests
             Assert.Equal(2, calls);
             GC.KeepAlive(bad);
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void HandlerMayUnsubscribeItselfWhileRaised(bool weak)
+        {
+            var broker = new EventBroker(weak);
+            int calls = 0;
+            EventHandler<GenericEventArg<int>> once = null;
+            once = (s, e) => { calls++; broker.Unsubscribe(once); };
+            EventHandler<GenericEventArg<int>> other = (s, e) => calls++;
+            broker.Subscribe(once);
+            broker.Subscribe(other);
+
+            broker.Raise(this, 1);
+            broker.Raise(this, 1);
+
+            Assert.Equal(3, calls);
+            GC.KeepAlive(other);
+        }
     }
 }
