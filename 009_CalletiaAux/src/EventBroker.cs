@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using daldelor.Logging;
 
@@ -26,6 +27,13 @@ namespace Calletia.Aux
         /// </summary>
         private Dictionary<Type, List<WeakReference>> _weakRefs;
         private Dictionary<Type, List<Object>> _d;
+
+        /// <summary>
+        /// Weak mode: keeps each subscribed handler for as long as its target lives (a static one
+        /// for as long as the broker), so a handler made inline (a method group or lambda) is not
+        /// collected while its subscriber lives.
+        /// </summary>
+        private readonly ConditionalWeakTable<Object, List<Object>> _kept = new ConditionalWeakTable<Object, List<Object>>();
 
         /// <summary>
         /// Every public method except Clear() locks this object. Handlers invoked from Raise
@@ -231,6 +239,8 @@ namespace Calletia.Aux
                             num++;
 
                     _weakRefs[tyP].Add(new WeakReference(e));
+                    List<Object> kept = _kept.GetOrCreateValue(e.Target ?? _guard);
+                    if (!kept.Contains(e)) kept.Add(e);
                     if (num > 2) ClearDeadReferences();
                 }
                 else

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Calletia.Aux;
 using Xunit;
 
@@ -62,6 +63,32 @@ namespace Libraries.Tests
 
             Assert.Equal(3, calls);
             GC.KeepAlive(other);
+        }
+
+        private int _sum;
+
+        private void add(object sender, GenericEventArg<int> e)
+        {
+            _sum += e.Value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void subscribeAdd(EventBroker broker)
+        {
+            broker.Subscribe<int>(add);
+        }
+
+        [Fact]
+        public void WeakModeKeepsAMethodGroupWhileItsSubscriberLives()
+        {
+            var broker = new EventBroker(true);
+            subscribeAdd(broker);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            broker.Raise(this, 5);
+
+            Assert.Equal(5, _sum);
         }
     }
 }
