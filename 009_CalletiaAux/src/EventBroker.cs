@@ -36,8 +36,8 @@ namespace Calletia.Aux
         private readonly ConditionalWeakTable<Object, List<Object>> _kept = new ConditionalWeakTable<Object, List<Object>>();
 
         /// <summary>
-        /// Every public method except Clear() locks this object. Handlers invoked from Raise
-        /// therefore run inside the lock.
+        /// Every public method locks this object. Handlers invoked from Raise therefore run inside
+        /// the lock.
         /// </summary>
         private readonly object _guard;
 
@@ -68,18 +68,20 @@ namespace Calletia.Aux
 
 
         /// <summary>
-        /// Replaces the dictionary instead of emptying it. This runs without the lock, so a
-        /// concurrent Raise or Subscribe may keep working on the old dictionary.
+        /// Replaces the dictionary instead of emptying it.
         /// </summary>
         public void Clear()
         {
-            if (_useWeakRefs)
+            lock (_guard)
             {
-                _weakRefs = new Dictionary<Type, List<WeakReference>>();
-                return;
-            }
+                if (_useWeakRefs)
+                {
+                    _weakRefs = new Dictionary<Type, List<WeakReference>>();
+                    return;
+                }
 
-            _d = new Dictionary<Type, List<Object>>();
+                _d = new Dictionary<Type, List<Object>>();
+            }
         }
 
         public void Clear<T> ()
@@ -232,7 +234,7 @@ namespace Calletia.Aux
                         {
                             // An equal delegate already registered is not added twice, so a
                             // handler never gets the same event twice.
-                            if (wr.Target.Equals(e))
+                            if (e.Equals(wr.Target))
                                 return;
                         }
                         else
@@ -310,7 +312,7 @@ namespace Calletia.Aux
                                 onLog(LogLevel.Error, "wr " + tyP.Name, Src);
                             }
                             else
-                            if (!wr.IsAlive || wr.Target == null || wr.Target.Equals(e))
+                            if (!wr.IsAlive || wr.Target == null || e.Equals(wr.Target))
                                 _2D.Add(wr);
 
                         foreach (WeakReference wr in _2D)
