@@ -274,9 +274,9 @@ namespace Calletia.Aux
             if (Doublewidth)
                 regLen = regLen / 2;
 
-            // A full line, or a single column left in double width (1 / 2 = 0), starts a new line
-            // with its full width.
-            if (regLen == 0)
+            // A full or overfull line, or a single column left in double width (1 / 2 = 0), starts
+            // a new line with its full width.
+            if (regLen <= 0)
             {
                 PrintCRLF();
                 regLen = CurrentCharsPerLine;

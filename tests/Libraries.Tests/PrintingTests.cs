@@ -38,6 +38,18 @@ namespace Libraries.Tests
                 PrintReceiptDocBuilder.CreatePrintPreview(b.Document));
         }
 
+        [Fact]
+        public void RightAlignedTextAfterAnOverfullLineStartsANewLine()
+        {
+            var b = new PrintReceiptDocBuilder();
+            b.SelectCharsPerLineMode(10);
+            foreach (char c in "abcdefghijkl")
+                b.Print(c);
+            b.PrintAlignedRight("xy");
+
+            Assert.Equal("abcdefghijkl\r\n        xy", b.DocumentPlainText);
+        }
+
         // Fails on the first commit: long words were cut at CurrentCharsPerLine (32), not at the
         // double-width limit (16), so centring dropped the whole overlong line.
         [Fact]
