@@ -316,7 +316,9 @@ namespace Calletia.Aux
 
                 }
 
-                if (_charsSinceCRLF >= regLen)
+                // A character that does not fit in the columns left, e.g. a double-width one in
+                // the last column, starts a new line.
+                if (_charsSinceCRLF > 0 && _charsSinceCRLF + (Doublewidth ? 2 : 1) > regLen)
                 {
                     PrintCRLF();
                 }
