@@ -3,9 +3,9 @@ using System;
 namespace Calletia.Aux
 {
     /// <summary>
-    /// Commercial rounding: a remainder of .5 or more rounds toward +infinity. For example
-    /// Rund(2.345m, 2) gives 234.5, then 2.35. For negatives the floor rule gives Rund(-2.345m, 2)
-    /// = -2.34.
+    /// Commercial rounding: a remainder of .5 or more rounds away from zero. For example
+    /// Rund(2.345m, 2) gives 234.5, then 2.35. A negative value is rounded as its amount, so
+    /// Rund(-2.345m, 2) = -2.35.
     /// </summary>
     public class KaufmaennischRunden
     {
@@ -14,6 +14,9 @@ namespace Calletia.Aux
         {
             if (nachkommastellen < 0)
                 throw new ArgumentException("nachkommastellen");
+
+            if (wert < 0)
+                return -Rund(-wert, nachkommastellen);
 
             long rt;
 

@@ -7,11 +7,12 @@ namespace Libraries.Tests
     public class RoundingTests
     {
         [Fact]
-        public void HalfRoundsUpTowardPositiveInfinity()
+        public void HalfRoundsAwayFromZero()
         {
             Assert.Equal(2.35m, KaufmaennischRunden.Rund(2.345m, 2));
             Assert.Equal(2.34m, KaufmaennischRunden.Rund(2.3449m, 2));
-            Assert.Equal(-2.34m, KaufmaennischRunden.Rund(-2.345m, 2));
+            Assert.Equal(-2.35m, KaufmaennischRunden.Rund(-2.345m, 2));
+            Assert.Equal(-2.34m, KaufmaennischRunden.Rund(-2.3449m, 2));
             Assert.Equal(3m, KaufmaennischRunden.Rund(2.5m, 0));
         }
 
