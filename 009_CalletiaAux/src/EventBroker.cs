@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using daldelor.Logging;
 
@@ -28,8 +29,15 @@ namespace Calletia.Aux
         private Dictionary<Type, List<Object>> _d;
 
         /// <summary>
-        /// Every public method except Clear() locks this object. Handlers invoked from Raise
-        /// therefore run inside the lock.
+        /// Weak mode: keeps each subscribed handler for as long as its target lives (a static one
+        /// for as long as the broker), so a handler made inline (a method group or lambda) is not
+        /// collected while its subscriber lives.
+        /// </summary>
+        private readonly ConditionalWeakTable<Object, List<Object>> _kept = new ConditionalWeakTable<Object, List<Object>>();
+
+        /// <summary>
+        /// Every public method locks this object. Handlers invoked from Raise therefore run inside
+        /// the lock.
         /// </summary>
         private readonly object _guard;
 
@@ -60,18 +68,20 @@ namespace Calletia.Aux
 
 
         /// <summary>
-        /// Replaces the dictionary instead of emptying it. This runs without the lock, so a
-        /// concurrent Raise or Subscribe may keep working on the old dictionary.
+        /// Replaces the dictionary instead of emptying it.
         /// </summary>
         public void Clear()
         {
-            if (_useWeakRefs)
+            lock (_guard)
             {
-                _weakRefs = new Dictionary<Type, List<WeakReference>>();
-                return;
-            }
+                if (_useWeakRefs)
+                {
+                    _weakRefs = new Dictionary<Type, List<WeakReference>>();
+                    return;
+                }
 
-            _d = new Dictionary<Type, List<Object>>();
+                _d = new Dictionary<Type, List<Object>>();
+            }
         }
 
         public void Clear<T> ()
@@ -115,10 +125,10 @@ namespace Calletia.Aux
                 {
                     if (_weakRefs.ContainsKey(tyP))
                     {
-                        // The list must not change during this loop, so a failing weak handler is
-                        // cleared in place, not removed; ClearDeadReferences drops such entries
-                        // later.
-                        foreach (WeakReference wr in _weakRefs[tyP])
+                        // The loop runs over a copy, as a handler may subscribe or unsubscribe. A
+                        // failing weak handler is cleared in place, not removed;
+                        // ClearDeadReferences drops such entries later.
+                        foreach (WeakReference wr in _weakRefs[tyP].ToArray())
                             if (wr != null && wr.IsAlive && wr.Target != null)
                             {
                                 try
@@ -141,7 +151,7 @@ namespace Calletia.Aux
 
                 else
                 if (_d.ContainsKey(tyP))
-                    foreach (EventHandler<GenericEventArg<T>> eh in _d[tyP])
+                    foreach (EventHandler<GenericEventArg<T>> eh in _d[tyP].ToArray())
                         raise(eh, sender, data, useThreadPool);
 
             }
@@ -224,13 +234,15 @@ namespace Calletia.Aux
                         {
                             // An equal delegate already registered is not added twice, so a
                             // handler never gets the same event twice.
-                            if (wr.Target.Equals(e))
+                            if (e.Equals(wr.Target))
                                 return;
                         }
                         else
                             num++;
 
                     _weakRefs[tyP].Add(new WeakReference(e));
+                    List<Object> kept = _kept.GetOrCreateValue(e.Target ?? _guard);
+                    if (!kept.Contains(e)) kept.Add(e);
                     if (num > 2) ClearDeadReferences();
                 }
                 else
@@ -300,7 +312,7 @@ namespace Calletia.Aux
                                 onLog(LogLevel.Error, "wr " + tyP.Name, Src);
                             }
                             else
-                            if (!wr.IsAlive || wr.Target == null || wr.Target.Equals(e))
+                            if (!wr.IsAlive || wr.Target == null || e.Equals(wr.Target))
                                 _2D.Add(wr);
 
                         foreach (WeakReference wr in _2D)

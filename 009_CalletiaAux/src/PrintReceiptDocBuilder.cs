@@ -274,9 +274,9 @@ namespace Calletia.Aux
             if (Doublewidth)
                 regLen = regLen / 2;
 
-            // A full line, or a single column left in double width (1 / 2 = 0), starts a new line
-            // with its full width.
-            if (regLen == 0)
+            // A full or overfull line, or a single column left in double width (1 / 2 = 0), starts
+            // a new line with its full width.
+            if (regLen <= 0)
             {
                 PrintCRLF();
                 regLen = CurrentCharsPerLine;
@@ -316,7 +316,9 @@ namespace Calletia.Aux
 
                 }
 
-                if (_charsSinceCRLF >= regLen)
+                // A character that does not fit in the columns left, e.g. a double-width one in
+                // the last column, starts a new line.
+                if (_charsSinceCRLF > 0 && _charsSinceCRLF + (Doublewidth ? 2 : 1) > regLen)
                 {
                     PrintCRLF();
                 }

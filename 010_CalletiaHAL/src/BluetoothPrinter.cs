@@ -98,13 +98,20 @@ namespace Calletia.HAL
 
         /// <summary>
         /// Each print opens and closes its own connection, so the port must be closed beforehand or
-        /// OpenComPort throws; a failed open returns false here and Send then meets a null port.
+        /// OpenComPort throws; a failed open returns false here and Send then reports the port not
+        /// open. The port is closed even when Send throws.
         /// </summary>
         public void Print(byte[] document)
 		{		
 			OpenComPort();
-			Send(document);
-			CloseComPort();
+			try
+			{
+				Send(document);
+			}
+			finally
+			{
+				CloseComPort();
+			}
 		}
 		
 		///<summary>
@@ -113,7 +120,7 @@ namespace Calletia.HAL
 		/// <exception cref="ApplicationException">Port is null or not open or port not responding.</exception>
         public byte[] Send(byte[] data)
 		{
-            if (_port.IsConnected)
+            if (_port != null && _port.IsConnected)
             {
                 try
                 {
@@ -167,9 +174,9 @@ namespace Calletia.HAL
             {
                 onLog(LogLevel.Error, ex.Message, functionName);
                 onLog(LogLevel.Error, ex.StackTrace, functionName);
-                // Clearing the field on failure lets a later call try again instead of hitting the
-                // already-opened check.
-                _port = null;
+                // Closing and clearing the port on failure lets a later call try again instead of
+                // hitting the already-opened check.
+                CloseComPort();
 
                 return false;
             }
@@ -242,7 +249,7 @@ namespace Calletia.HAL
 			    return false;
 			
             // Address is compared byte by byte, since arrays otherwise compare by reference.
-            if(temp._androidDevice == null) return false;
+            if(_androidDevice == null || temp._androidDevice == null) return false;
 
             if (!((System.Collections.IStructuralEquatable)_androidDevice.Address).Equals(temp._androidDevice.Address, System.Collections.StructuralComparisons.StructuralEqualityComparer)) return false;
 

@@ -907,6 +907,7 @@ namespace Calletia.HAL.RFID.Android
                             {
                                 return mf;
                             }
+                            mf.Close();
                         }
                         catch { }
                     }
@@ -2425,7 +2426,7 @@ namespace Calletia.HAL.RFID.Android
                 return false;
             }
 
-            if ((buffer[1] != 0x04) && (buffer[2] != 0x04) && (buffer[3] != 0x02))
+            if ((buffer[1] != 0x04) || (buffer[2] != 0x04) || (buffer[3] != 0x02))
             {
                 return false;
             }
@@ -2799,7 +2800,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] pagebuffer = new byte[PageSize];
 
-                for (int i = FirstDataPage; i < LastDataPage; i++)
+                for (int i = FirstDataPage; i <= LastDataPage; i++)
                 {
                     mf.WritePage(i, pagebuffer);
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Calletia.Aux;
 using Xunit;
 
@@ -42,6 +43,52 @@ namespace Libraries.Tests
 
             Assert.Equal(2, calls);
             GC.KeepAlive(bad);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void HandlerMayUnsubscribeItselfWhileRaised(bool weak)
+        {
+            var broker = new EventBroker(weak);
+            int calls = 0;
+            EventHandler<GenericEventArg<int>> once = null;
+            once = (s, e) => { calls++; broker.Unsubscribe(once); };
+            EventHandler<GenericEventArg<int>> other = (s, e) => calls++;
+            broker.Subscribe(once);
+            broker.Subscribe(other);
+
+            broker.Raise(this, 1);
+            broker.Raise(this, 1);
+
+            Assert.Equal(3, calls);
+            GC.KeepAlive(other);
+        }
+
+        private int _sum;
+
+        private void add(object sender, GenericEventArg<int> e)
+        {
+            _sum += e.Value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void subscribeAdd(EventBroker broker)
+        {
+            broker.Subscribe<int>(add);
+        }
+
+        [Fact]
+        public void WeakModeKeepsAMethodGroupWhileItsSubscriberLives()
+        {
+            var broker = new EventBroker(true);
+            subscribeAdd(broker);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            broker.Raise(this, 5);
+
+            Assert.Equal(5, _sum);
         }
     }
 }
