@@ -63,7 +63,7 @@ namespace daldelor
 			}
 			catch (ThreadAbortException ex)
 			{
-				log(LogLevel.dbg4, ex.Message, MN);
+				log(LogLevel.Debug, ex.Message, MN);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace daldelor
             }
 
 			if (!_queueWaitHandle.Set())
-				log(LogLevel.dbg4, "Fail!", "Enqueue");
+				log(LogLevel.Debug, "Fail!", "Enqueue");
 		}
 
 		void ConsumeItems()
@@ -118,12 +118,12 @@ namespace daldelor
 					// AutoResetEvent keeps one pending signal, so several Enqueue calls during a
 					// batch wake the loop once, and the next drain picks them all up.
 					if (!_queueWaitHandle.WaitOne())
-						log(LogLevel.dbg4, "Fail!", MN);
+						log(LogLevel.Debug, "Fail!", MN);
 				}
 			}
 			finally
 			{
-				log(LogLevel.inf2, "producer-consumer stopped", MN);
+				log(LogLevel.Info, "producer-consumer stopped", MN);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace daldelor
 				}
 				catch (Exception ex)
 				{
-					log(LogLevel.dbg4, ex.Message, MN);
+					log(LogLevel.Debug, ex.Message, MN);
 				}
 
 				// Blocks until the worker reaches the stop marker; if a handler throws, the thread
