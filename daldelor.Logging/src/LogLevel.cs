@@ -30,8 +30,6 @@ namespace daldelor.Logging
         UncaughtException = 255,
 
         /// <summary> Aliases of the levels above, by meaning. </summary>
-        dbg4 = Debug,
-        inf2 = Info,
         Information = Info,
         Informational = Info,
         Warn = Warning,
