@@ -99,8 +99,7 @@ namespace daldelor
 					{
 						while (_queue.Count > 0)
 						{
-							T objA = _queue.Dequeue();
-							batchItems.Add(objA);
+							batchItems.Add(_queue.Dequeue());
 						}
 					}
 
