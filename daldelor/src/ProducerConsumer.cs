@@ -103,15 +103,15 @@ namespace daldelor
 						}
 					}
 
-					foreach (T obj in batchItems)
+					foreach (T item in batchItems)
 					{
 						// A null item ends the worker for good; items later in this batch and
 						// anything still queued are dropped.
-						if (obj == null || obj.Equals(default(T)))
+						if (item == null || item.Equals(default(T)))
 							return;
 
 						foreach (Action<T> consumerAction in _consumerActions)
-							consumerAction(obj);
+							consumerAction(item);
 					}
 
 					// AutoResetEvent keeps one pending signal, so several Enqueue calls during a
