@@ -33,7 +33,7 @@ namespace daldelor.Logging
 
         public void Write(LogLevel logLevel, String message)
         {
-            Write2(logLevel, message, GetCallsite());
+            WriteEntry(logLevel, message, GetCallsite());
         }
 
         private string GetCallsite()
@@ -57,7 +57,7 @@ namespace daldelor.Logging
                         var name = stackFrame.GetMethod().Name;
                         // Frames are matched by method name only, so a caller's own method named
                         // Write or WriteFormatted is skipped as well.
-                        if (!(name.Equals("GetCallsite") || name.Equals("Write") || name.Equals ( "Write2") || name.Equals("WriteFormatted")))
+                        if (!(name.Equals("GetCallsite") || name.Equals("Write") || name.Equals ( "WriteEntry") || name.Equals("WriteFormatted")))
                         {
                             caller = string.Format("{0}.{1}[Line {2}]",
                             stackTrace.GetFrame(i).GetMethod().ReflectedType.FullName,
@@ -83,11 +83,11 @@ namespace daldelor.Logging
             // entry, and then the message is written clamped to MaxCoding.
             if (logLevel > LogLevel.MaxCoding)
             {
-                Write2(LogLevel.Error, String.Format("Invalid LogLevel used, value: {0}", (byte)logLevel), GetCallsite());
+                WriteEntry(LogLevel.Error, String.Format("Invalid LogLevel used, value: {0}", (byte)logLevel), GetCallsite());
                 logLevel = LogLevel.MaxCoding;
             }
 
-            Write2(logLevel, logText, GetCallsite());
+            WriteEntry(logLevel, logText, GetCallsite());
         }
 
         public void Write(LogLevel logLevel, String format, params Object[] args)
@@ -95,7 +95,7 @@ namespace daldelor.Logging
             //behebt Issue-25
             if ((args != null) && (args.Length == 1) && (args[0] is String))
             {
-                Write2(logLevel, format, args[0] as String);
+                WriteEntry(logLevel, format, args[0] as String);
             }
             else
             {
@@ -105,11 +105,11 @@ namespace daldelor.Logging
 
         public void Write(LogLevel logLevel, String message, String callsite)
         {
-            Write2(logLevel, message, callsite);
+            WriteEntry(logLevel, message, callsite);
         }
         #endregion
 
-        internal void Write2(LogLevel logLevel, String logText, String callsite)
+        internal void WriteEntry(LogLevel logLevel, String logText, String callsite)
         {
             // 
             // do this regardless of whether the caller is interested
