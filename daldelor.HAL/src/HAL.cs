@@ -284,10 +284,10 @@ namespace daldelor.HAL
         {
             object objInstance = CreateInstance(type);
 
-            IBaseHardwareDescription iBone = objInstance as IBaseHardwareDescription;
-            if (iBone != null)
+            IBaseHardwareDescription driver = objInstance as IBaseHardwareDescription;
+            if (driver != null)
             {
-                drivers.Add(iBone);
+                drivers.Add(driver);
                 return true;
             }
             return false;
