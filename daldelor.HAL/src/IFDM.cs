@@ -115,7 +115,7 @@ namespace daldelor.HAL
             /// sequenceNr is used to remember the actual sequence number and to asure
             /// monotone growth of sequenceNr's during the lifetime of an instance.
             /// </summary>
-            void InitializeSequenceNr(Int32 s);
+            void InitializeSequenceNr(Int32 initialSequenceNr);
 
             /// <summary>
             /// If the retry counter must be incremented and this is allowed
@@ -378,7 +378,7 @@ namespace daldelor.HAL
 		/// The ticket data is signed by the device, and the signature comes back in
 		/// ISignHashResponse.
 		/// </summary>
-		Fdm.ISignHashResponse SignHash(Fdm.ISignTicketData r);
+		Fdm.ISignHashResponse SignHash(Fdm.ISignTicketData ticketData);
 
 		Fdm.IOverviewStatisticsResponse GetOverviewStatistics();
 
