@@ -16,7 +16,7 @@ namespace daldelor.HAL
         //used memory in bytes
         public long Used { get { return Total - Available; } }
         // memory load in percent
-        public byte Load { get { return (byte)((100f / (float)Total) * (float)Used); } }
+        public byte Load { get { return (byte)((100f / Total) * Used); } }
         //returns true if total & used memory are set.
         public bool Valid { get { return Total > 0 && Used > 0; } }
     }
