@@ -26,7 +26,7 @@ namespace Calletia.Aux
         /// can be collected while the broker still lists it.
         /// </summary>
         private Dictionary<Type, List<WeakReference>> _weakRefs;
-        private Dictionary<Type, List<Object>> _d;
+        private Dictionary<Type, List<Object>> _strongRefs;
 
         /// <summary>
         /// Weak mode: keeps each subscribed handler for as long as its target lives (a static one
@@ -80,7 +80,7 @@ namespace Calletia.Aux
                     return;
                 }
 
-                _d = new Dictionary<Type, List<Object>>();
+                _strongRefs = new Dictionary<Type, List<Object>>();
             }
         }
 
@@ -98,8 +98,8 @@ namespace Calletia.Aux
                 }
                 else
                 {
-                    if (_d.ContainsKey(teP))
-                        _d[teP].Clear();
+                    if (_strongRefs.ContainsKey(teP))
+                        _strongRefs[teP].Clear();
                 }
 
             }
@@ -150,8 +150,8 @@ namespace Calletia.Aux
                 }
 
                 else
-                if (_d.ContainsKey(tyP))
-                    foreach (EventHandler<GenericEventArg<T>> eh in _d[tyP].ToArray())
+                if (_strongRefs.ContainsKey(tyP))
+                    foreach (EventHandler<GenericEventArg<T>> eh in _strongRefs[tyP].ToArray())
                         raise(eh, sender, data, useThreadPool);
 
             }
@@ -228,7 +228,7 @@ namespace Calletia.Aux
 
                     // Counts dead entries seen while checking for duplicates. More than two
                     // triggers a sweep of all types, which bounds the growth of the lists.
-                    int num = 0;
+                    int deadCount = 0;
                     foreach (WeakReference wr in _weakRefs[tyP])
                         if (wr != null && wr.IsAlive)
                         {
@@ -238,22 +238,22 @@ namespace Calletia.Aux
                                 return;
                         }
                         else
-                            num++;
+                            deadCount++;
 
                     _weakRefs[tyP].Add(new WeakReference(e));
                     List<Object> kept = _kept.GetOrCreateValue(e.Target ?? _guard);
                     if (!kept.Contains(e)) kept.Add(e);
-                    if (num > 2) ClearDeadReferences();
+                    if (deadCount > 2) ClearDeadReferences();
                 }
                 else
                 {
-                    if (!_d.ContainsKey(tyP))
-                        _d[tyP] = new List<object>();
+                    if (!_strongRefs.ContainsKey(tyP))
+                        _strongRefs[tyP] = new List<object>();
 
                     // Same duplicate rule in strong mode; Equals on delegates compares target and
                     // method.
-                    if (!_d[tyP].Contains(e))
-                        _d[tyP].Add(e);
+                    if (!_strongRefs[tyP].Contains(e))
+                        _strongRefs[tyP].Add(e);
                 }
 
             }
@@ -304,7 +304,7 @@ namespace Calletia.Aux
 
                         // Matching and dead entries are collected first and removed afterwards,
                         // because removing inside the foreach would invalidate the enumerator.
-                        List<WeakReference> _2D = new List<WeakReference>();
+                        List<WeakReference> toRemove = new List<WeakReference>();
 
                         foreach (WeakReference wr in wrList)
                             if (wr == null)
@@ -313,9 +313,9 @@ namespace Calletia.Aux
                             }
                             else
                             if (!wr.IsAlive || wr.Target == null || e.Equals(wr.Target))
-                                _2D.Add(wr);
+                                toRemove.Add(wr);
 
-                        foreach (WeakReference wr in _2D)
+                        foreach (WeakReference wr in toRemove)
                             wrList.Remove(wr);
 
 
@@ -324,10 +324,10 @@ namespace Calletia.Aux
 
                 }
                 else
-                    if (_d.ContainsKey(tyP))
+                    if (_strongRefs.ContainsKey(tyP))
 
-                        while (_d[tyP].Contains(e))
-                            _d[tyP].Remove(e);
+                        while (_strongRefs[tyP].Contains(e))
+                            _strongRefs[tyP].Remove(e);
 
 
 
@@ -344,25 +344,25 @@ namespace Calletia.Aux
         {
             lock (_guard)
             {
-                int num = 0;
+                int removed = 0;
 
                 if (_useWeakRefs)
                 {
                     foreach (Type tyP in _weakRefs.Keys)
                     {
-                        List<WeakReference> _2D = new List<WeakReference>();
+                        List<WeakReference> toRemove = new List<WeakReference>();
 
                         foreach (WeakReference wr in _weakRefs[tyP])
                             if (!wr.IsAlive || wr.Target == null)
-                                _2D.Add(wr);
+                                toRemove.Add(wr);
 
 
-                        foreach (WeakReference wr in _2D)
+                        foreach (WeakReference wr in toRemove)
                             if (_weakRefs[tyP].Remove(wr))
-                                num++;
+                                removed++;
                     }
                 }
-                return num;
+                return removed;
 
             }
 
