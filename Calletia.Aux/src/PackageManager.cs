@@ -212,7 +212,7 @@ namespace Calletia.Aux
         public void LoadHistoryFileData(String xmlstring)
         {
             string Src = "PackageManager.LoadHistoryFileData()";
-            List<InstallPackage> iLP = new List<InstallPackage>();
+            List<InstallPackage> packages = new List<InstallPackage>();
 
             try
             {
@@ -316,11 +316,11 @@ namespace Calletia.Aux
                     }
 
                     p.Softwares.Sort();
-                    iLP.Add(p);
+                    packages.Add(p);
 
                 }
 
-                iLP.Sort();
+                packages.Sort();
             }
             catch (Exception ex)
             {
@@ -330,7 +330,7 @@ namespace Calletia.Aux
 
             // The history is replaced only after the whole document parsed, so a failure leaves
             // the earlier list in place.
-            PackageHistory = iLP;
+            PackageHistory = packages;
         }
 
 
@@ -361,9 +361,9 @@ namespace Calletia.Aux
 
             // The copy is an array because SearchPackageFiles takes one; the caller's list is not
             // changed.
-            FileInfo[] RP = new FileInfo[packagefilelist.Count];
-            packagefilelist.CopyTo(RP);
-            SearchPackageFiles(RP);
+            FileInfo[] packageFiles = new FileInfo[packagefilelist.Count];
+            packagefilelist.CopyTo(packageFiles);
+            SearchPackageFiles(packageFiles);
             RemoveNeedlessPackages(false);
 
             return GetNeededPackages();
@@ -378,9 +378,9 @@ namespace Calletia.Aux
         {
             ReadHistoryFile(historyfile);
 
-            FileInfo[] RP = new FileInfo[packagefilelist.Count];
-            packagefilelist.CopyTo(RP);
-            SearchPackageFiles(RP);
+            FileInfo[] packageFiles = new FileInfo[packagefilelist.Count];
+            packagefilelist.CopyTo(packageFiles);
+            SearchPackageFiles(packageFiles);
             RemoveNeedlessPackages(false);
 
             return GetNeededPackages();
@@ -433,19 +433,19 @@ namespace Calletia.Aux
 
                     // Replace removes the prefix and suffix anywhere in the name, not only at the
                     // ends.
-                    string[] cRver = file.Name.Replace(InstallPackage_FilePrefix, "").Replace(InstallPackage_FileSuffix, "").Split('_');
+                    string[] nameParts = file.Name.Replace(InstallPackage_FilePrefix, "").Replace(InstallPackage_FileSuffix, "").Split('_');
                     //cwhere xxx_xx_xxxxx
                     //      04_01_0000f
-                    string[] sV = new string[4];
+                    string[] fields = new string[4];
 
 
-                    if (cRver.Length == 3)
+                    if (nameParts.Length == 3)
                     {
-                        cRver.CopyTo(sV, 0);
-                        sV[3] = "f";
+                        nameParts.CopyTo(fields, 0);
+                        fields[3] = "f";
                     }
-                    else if (cRver.Length == 4)
-                        cRver.CopyTo(sV, 0);
+                    else if (nameParts.Length == 4)
+                        nameParts.CopyTo(fields, 0);
                     else
                         throw new ApplicationException(string.Format("Package name corrupt [{0}] -1", file.Name));
 
@@ -453,12 +453,12 @@ namespace Calletia.Aux
 
                     try
                     {
-                        iPackageId = int.Parse(sV[0]);
-                        iSoftwareId = int.Parse(sV[1]);
-                        iVer = int.Parse(sV[2]);
+                        iPackageId = int.Parse(fields[0]);
+                        iSoftwareId = int.Parse(fields[1]);
+                        iVer = int.Parse(fields[2]);
 
                         
-                        switch (sV[3].ToLower())
+                        switch (fields[3].ToLower())
                         {
                             case "f":
                                 iType = InstallVersion.Versiontypes.full;
@@ -944,15 +944,15 @@ namespace Calletia.Aux
     {
         private string _name;
         private ILogger _ilogger;
-        private int _d1;
-        private int _d2;
+        private int _startTicks;
+        private int _endTicks;
 
         [DebuggerStepThrough]
         public PerfLog(ILogger l, String name)
         {
             _name = name;
             _ilogger = l;
-            _d1 = Environment.TickCount;
+            _startTicks = Environment.TickCount;
         }
 
         [DebuggerStepThrough]
@@ -960,10 +960,10 @@ namespace Calletia.Aux
         {
             if (_ilogger != null)
             {
-                _d2 = Environment.TickCount;
+                _endTicks = Environment.TickCount;
 
              
-                _ilogger.Write(LogLevel.Debug, string.Format("T={0}", (_d2 - _d1).ToString()), _name);
+                _ilogger.Write(LogLevel.Debug, string.Format("T={0}", (_endTicks - _startTicks).ToString()), _name);
                 // Cleared so a second Dispose logs nothing.
                 _ilogger = null;
             }
