@@ -515,17 +515,17 @@ namespace Calletia.Aux
                     // and each chunk is placed like a word.
                     while (tmpWord.Length > maxCharsPerLine)
                     {
-                        var backup = tmpWord.Substring(0, maxCharsPerLine);
+                        var chunk = tmpWord.Substring(0, maxCharsPerLine);
 
-                        c = NewMethod(maxCharsPerLine, line, c, backup);
-                        tmpWord = tmpWord.Substring(backup.Length);
+                        c = AppendWord(maxCharsPerLine, line, c, chunk);
+                        tmpWord = tmpWord.Substring(chunk.Length);
                     }
 
                     // Empty words from repeated spaces are skipped, so runs of spaces collapse to
                     // one.
                     if (tmpWord.Length > 0)
                     {
-                        c = NewMethod(maxCharsPerLine, line, c, tmpWord);
+                        c = AppendWord(maxCharsPerLine, line, c, tmpWord);
                     }
                 }
 
@@ -547,7 +547,7 @@ namespace Calletia.Aux
         /// the line is not empty and the word would pass the limit. Example: with limit 10, "abcde
         /// " (c = 6) plus "fghij" gives 11, so "fghij" starts a new line.
         /// </summary>
-        private int NewMethod(int maxCharsPerLine, StringBuilder sb, int c, string word)
+        private int AppendWord(int maxCharsPerLine, StringBuilder sb, int c, string word)
         {
             if (c > 0 && c + word.Length > maxCharsPerLine)
             {
