@@ -334,7 +334,7 @@ namespace Calletia.Aux
         /// <param name="c"></param>
         public void Print(char c)
         {
-            if (UseUpperCaseOInsteadOf0 && c == (char)0x30)
+            if (UseUpperCaseOInsteadOf0 && c == '0')
                 c = 'O';
 
             append(c);
@@ -374,7 +374,7 @@ namespace Calletia.Aux
             // Halving keeps the line within the width: 33 columns in double width give 16
             // characters, which take 32 columns.
             if (Doublewidth)
-                lineLen = lineLen /= 2;
+                lineLen /= 2;
 
             Print(new string(c, lineLen));
         }
@@ -452,7 +452,7 @@ namespace Calletia.Aux
             int lineLen = CurrentCharsPerLine;
 
             if (Doublewidth)
-                lineLen = lineLen /= 2;
+                lineLen /= 2;
 
             if (s.Length > lineLen)
             {
