@@ -110,9 +110,7 @@ namespace Calletia.Aux
             byte[] data;
 
             // send delimiter char (byte with value ESC) -> 0x1B = ESC
-            byte ESCdelimiter = 0x1B;
-            byte LF = 0x0A;
-            byte GS = 0x1D; // Group Separator - Function separator
+            byte ESCdelimiter = ESC;
 
             using (var ms = new MemoryStream())
             {
@@ -212,7 +210,7 @@ namespace Calletia.Aux
                                 break;
                             case CMD_BUZZER:
                                 // beep
-                                tmpData = new byte[] { 0x1e };
+                                tmpData = new byte[] { RS };
                                 currentRead++;
                                 break;
                             case CMD_BOLD_ON:
