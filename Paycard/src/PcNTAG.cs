@@ -35,14 +35,14 @@ namespace Paycard
 		}
 		private static RijndaelManaged GetAlgorithm(byte[] key)
 		{
-			var a = new RijndaelManaged();
-			int blocklen = a.BlockSize/8;
-			a.Key=key;
+			var algorithm = new RijndaelManaged();
+			int blocklen = algorithm.BlockSize/8;
+			algorithm.Key=key;
 			//iv=modification of key
 			byte[] valiv = (key.Clone() as byte[]);
 			Array.Resize<byte>(ref valiv,blocklen);
-			a.IV = valiv;
-			return a;
+			algorithm.IV = valiv;
+			return algorithm;
 		}
 		private static byte[] InMemoryCrypt(byte[] data,ICryptoTransform t)
 		{
@@ -57,8 +57,8 @@ namespace Paycard
 		{
 			try
 			{
-				var a = GetAlgorithm(key);
-				using (var t = a.CreateEncryptor(a.Key, a.IV))
+				var algorithm = GetAlgorithm(key);
+				using (var t = algorithm.CreateEncryptor(algorithm.Key, algorithm.IV))
 				{
 					return InMemoryCrypt(source, t);
 				}
@@ -73,8 +73,8 @@ namespace Paycard
 		{
 			try
 			{
-				var a = GetAlgorithm(key);
-				using (var t = a.CreateDecryptor(a.Key, a.IV))
+				var algorithm = GetAlgorithm(key);
+				using (var t = algorithm.CreateDecryptor(algorithm.Key, algorithm.IV))
 				{
 					return InMemoryCrypt(source, t);
 				}
