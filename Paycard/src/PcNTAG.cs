@@ -30,8 +30,7 @@ namespace Paycard
 			byte[] hash = md5.ComputeHash(source);
 			md5.Clear();
 			Array.Reverse(hash);
-			UInt32 value = BitConverter.ToUInt32(hash, 0);
-			return value;
+			return BitConverter.ToUInt32(hash, 0);
 		}
 		private static RijndaelManaged GetAlgorithm(byte[] key)
 		{
