@@ -129,7 +129,7 @@ namespace Paycard
         public override bool Equals(object obj)
         {
             PcModel sp = obj as PcModel;
-            if ((object)sp == null)
+            if (sp == null)
                 return false;
 
             if (!sp.Id.Equals(Id))
@@ -187,8 +187,8 @@ namespace Paycard
                 throw new ArgumentException(errorInvalidComplimentaryNumber + complNr.ToString());
 
             ushort tempComplBits = (ushort)(1 << complNr - 1);
-            if (set && ((this.ComplBits & (ushort)tempComplBits) != tempComplBits) || (!set && ((this.ComplBits & tempComplBits) == tempComplBits)))
-                this.ComplBits ^= (ushort)tempComplBits;
+            if (set && ((this.ComplBits & tempComplBits) != tempComplBits) || (!set && ((this.ComplBits & tempComplBits) == tempComplBits)))
+                this.ComplBits ^= tempComplBits;
         }
         /// <summary>
         /// Checks if the complimentary complNr is set
