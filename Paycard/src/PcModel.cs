@@ -128,14 +128,14 @@ namespace Paycard
         /// <returns>true if the uids are the same</returns>
         public override bool Equals(object obj)
         {
-            PcModel sp = obj as PcModel;
-            if (sp == null)
+            PcModel other = obj as PcModel;
+            if (other == null)
                 return false;
 
-            if (!sp.Id.Equals(Id))
+            if (!other.Id.Equals(Id))
                 return false;
 
-            if (!PaycardGlobals.CompareArrays(sp.Hash, Hash))
+            if (!PaycardGlobals.CompareArrays(other.Hash, Hash))
                 return false;
 
 
@@ -445,11 +445,11 @@ namespace Paycard
                 BitConverter.GetBytes(this.DataVersion).CopyTo(buffer, pos);
                 pos += 2;
 
-                byte[] temp = new byte[pos];
-                Array.Copy(buffer, 0, temp, 0, pos);
-                Array.Sort(temp);
-                temp.CopyTo(buffer, pos);
-                pos += temp.Length;
+                byte[] sortedCopy = new byte[pos];
+                Array.Copy(buffer, 0, sortedCopy, 0, pos);
+                Array.Sort(sortedCopy);
+                sortedCopy.CopyTo(buffer, pos);
+                pos += sortedCopy.Length;
 
                 for (byte i = 0; i < buffer.Length; i++)
                     if (buffer[i] == 0)
