@@ -38,19 +38,19 @@ namespace Paycard
 			int blocklen = algorithm.BlockSize/8;
 			algorithm.Key=key;
 			//iv=modification of key
-			byte[] valiv = (key.Clone() as byte[]);
-			Array.Resize<byte>(ref valiv,blocklen);
-			algorithm.IV = valiv;
+			byte[] iv = (key.Clone() as byte[]);
+			Array.Resize<byte>(ref iv,blocklen);
+			algorithm.IV = iv;
 			return algorithm;
 		}
 		private static byte[] InMemoryCrypt(byte[] data,ICryptoTransform t)
 		{
-			var memg = new MemoryStream();
-			using (var cg = new CryptoStream(memg, t, CryptoStreamMode.Write))
+			var output = new MemoryStream();
+			using (var cryptoStream = new CryptoStream(output, t, CryptoStreamMode.Write))
 			{
-				cg.Write(data,0,data.Length);
+				cryptoStream.Write(data,0,data.Length);
 			}
-			return memg.ToArray();
+			return output.ToArray();
 		}
 		internal static byte[] Encode(byte[] key,byte[] source)
 		{
