@@ -334,7 +334,7 @@ namespace Calletia.Aux
         /// <param name="c"></param>
         public void Print(char c)
         {
-            if (UseUpperCaseOInsteadOf0 && c == (char)0x30)
+            if (UseUpperCaseOInsteadOf0 && c == '0')
                 c = 'O';
 
             append(c);
@@ -374,7 +374,7 @@ namespace Calletia.Aux
             // Halving keeps the line within the width: 33 columns in double width give 16
             // characters, which take 32 columns.
             if (Doublewidth)
-                lineLen = lineLen /= 2;
+                lineLen /= 2;
 
             Print(new string(c, lineLen));
         }
@@ -452,7 +452,7 @@ namespace Calletia.Aux
             int lineLen = CurrentCharsPerLine;
 
             if (Doublewidth)
-                lineLen = lineLen /= 2;
+                lineLen /= 2;
 
             if (s.Length > lineLen)
             {
@@ -515,17 +515,17 @@ namespace Calletia.Aux
                     // and each chunk is placed like a word.
                     while (tmpWord.Length > maxCharsPerLine)
                     {
-                        var backup = tmpWord.Substring(0, maxCharsPerLine);
+                        var chunk = tmpWord.Substring(0, maxCharsPerLine);
 
-                        c = NewMethod(maxCharsPerLine, line, c, backup);
-                        tmpWord = tmpWord.Substring(backup.Length);
+                        c = AppendWord(maxCharsPerLine, line, c, chunk);
+                        tmpWord = tmpWord.Substring(chunk.Length);
                     }
 
                     // Empty words from repeated spaces are skipped, so runs of spaces collapse to
                     // one.
                     if (tmpWord.Length > 0)
                     {
-                        c = NewMethod(maxCharsPerLine, line, c, tmpWord);
+                        c = AppendWord(maxCharsPerLine, line, c, tmpWord);
                     }
                 }
 
@@ -547,7 +547,7 @@ namespace Calletia.Aux
         /// the line is not empty and the word would pass the limit. Example: with limit 10, "abcde
         /// " (c = 6) plus "fghij" gives 11, so "fghij" starts a new line.
         /// </summary>
-        private int NewMethod(int maxCharsPerLine, StringBuilder sb, int c, string word)
+        private int AppendWord(int maxCharsPerLine, StringBuilder sb, int c, string word)
         {
             if (c > 0 && c + word.Length > maxCharsPerLine)
             {

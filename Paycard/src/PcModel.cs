@@ -128,14 +128,14 @@ namespace Paycard
         /// <returns>true if the uids are the same</returns>
         public override bool Equals(object obj)
         {
-            PcModel sp = obj as PcModel;
-            if ((object)sp == null)
+            PcModel other = obj as PcModel;
+            if (other == null)
                 return false;
 
-            if (!sp.Id.Equals(Id))
+            if (!other.Id.Equals(Id))
                 return false;
 
-            if (!PaycardGlobals.CompareArrays(sp.Hash, Hash))
+            if (!PaycardGlobals.CompareArrays(other.Hash, Hash))
                 return false;
 
 
@@ -187,8 +187,8 @@ namespace Paycard
                 throw new ArgumentException(errorInvalidComplimentaryNumber + complNr.ToString());
 
             ushort tempComplBits = (ushort)(1 << complNr - 1);
-            if (set && ((this.ComplBits & (ushort)tempComplBits) != tempComplBits) || (!set && ((this.ComplBits & tempComplBits) == tempComplBits)))
-                this.ComplBits ^= (ushort)tempComplBits;
+            if (set && ((this.ComplBits & tempComplBits) != tempComplBits) || (!set && ((this.ComplBits & tempComplBits) == tempComplBits)))
+                this.ComplBits ^= tempComplBits;
         }
         /// <summary>
         /// Checks if the complimentary complNr is set
@@ -445,11 +445,11 @@ namespace Paycard
                 BitConverter.GetBytes(this.DataVersion).CopyTo(buffer, pos);
                 pos += 2;
 
-                byte[] temp = new byte[pos];
-                Array.Copy(buffer, 0, temp, 0, pos);
-                Array.Sort(temp);
-                temp.CopyTo(buffer, pos);
-                pos += temp.Length;
+                byte[] sortedCopy = new byte[pos];
+                Array.Copy(buffer, 0, sortedCopy, 0, pos);
+                Array.Sort(sortedCopy);
+                sortedCopy.CopyTo(buffer, pos);
+                pos += sortedCopy.Length;
 
                 for (byte i = 0; i < buffer.Length; i++)
                     if (buffer[i] == 0)

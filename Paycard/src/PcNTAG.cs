@@ -30,35 +30,34 @@ namespace Paycard
 			byte[] hash = md5.ComputeHash(source);
 			md5.Clear();
 			Array.Reverse(hash);
-			UInt32 value = BitConverter.ToUInt32(hash, 0);
-			return value;
+			return BitConverter.ToUInt32(hash, 0);
 		}
 		private static RijndaelManaged GetAlgorithm(byte[] key)
 		{
-			var a = new RijndaelManaged();
-			int blocklen = a.BlockSize/8;
-			a.Key=key;
+			var algorithm = new RijndaelManaged();
+			int blocklen = algorithm.BlockSize/8;
+			algorithm.Key=key;
 			//iv=modification of key
-			byte[] valiv = (key.Clone() as byte[]);
-			Array.Resize<byte>(ref valiv,blocklen);
-			a.IV = valiv;
-			return a;
+			byte[] iv = (key.Clone() as byte[]);
+			Array.Resize<byte>(ref iv,blocklen);
+			algorithm.IV = iv;
+			return algorithm;
 		}
 		private static byte[] InMemoryCrypt(byte[] data,ICryptoTransform t)
 		{
-			var memg = new MemoryStream();
-			using (var cg = new CryptoStream(memg, t, CryptoStreamMode.Write))
+			var output = new MemoryStream();
+			using (var cryptoStream = new CryptoStream(output, t, CryptoStreamMode.Write))
 			{
-				cg.Write(data,0,data.Length);
+				cryptoStream.Write(data,0,data.Length);
 			}
-			return memg.ToArray();
+			return output.ToArray();
 		}
 		internal static byte[] Encode(byte[] key,byte[] source)
 		{
 			try
 			{
-				var a = GetAlgorithm(key);
-				using (var t = a.CreateEncryptor(a.Key, a.IV))
+				var algorithm = GetAlgorithm(key);
+				using (var t = algorithm.CreateEncryptor(algorithm.Key, algorithm.IV))
 				{
 					return InMemoryCrypt(source, t);
 				}
@@ -73,8 +72,8 @@ namespace Paycard
 		{
 			try
 			{
-				var a = GetAlgorithm(key);
-				using (var t = a.CreateDecryptor(a.Key, a.IV))
+				var algorithm = GetAlgorithm(key);
+				using (var t = algorithm.CreateDecryptor(algorithm.Key, algorithm.IV))
 				{
 					return InMemoryCrypt(source, t);
 				}
