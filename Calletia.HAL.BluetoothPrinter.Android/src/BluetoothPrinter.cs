@@ -243,19 +243,19 @@ namespace Calletia.HAL
 
 		public override bool Equals(object obj)
 		{
-			var temp = obj as BluetoothPrinter;
+			var other = obj as BluetoothPrinter;
 			
-			if(temp == null)
+			if(other == null)
 			    return false;
 			
             // Address is compared byte by byte, since arrays otherwise compare by reference.
-            if(_androidDevice == null || temp._androidDevice == null) return false;
+            if(_androidDevice == null || other._androidDevice == null) return false;
 
-            if (!((System.Collections.IStructuralEquatable)_androidDevice.Address).Equals(temp._androidDevice.Address, System.Collections.StructuralComparisons.StructuralEqualityComparer)) return false;
+            if (!((System.Collections.IStructuralEquatable)_androidDevice.Address).Equals(other._androidDevice.Address, System.Collections.StructuralComparisons.StructuralEqualityComparer)) return false;
 
             // Both the address and the name must match for two entries to count as the same
             // printer.
-            if (Name != temp.Name) return false;
+            if (Name != other.Name) return false;
 
 			return true;
 		}
