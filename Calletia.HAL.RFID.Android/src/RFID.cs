@@ -952,7 +952,7 @@ namespace Calletia.HAL.RFID.Android
                 return;
             }
 
-            Array.Clear(_sessionkey, 0, (int)_sessionkey.Length);
+            Array.Clear(_sessionkey, 0, _sessionkey.Length);
 
             IsoDep mf = null;
             try
@@ -1475,7 +1475,7 @@ namespace Calletia.HAL.RFID.Android
             }
 
             response.Result = default(RfidResult);
-            Array.Clear(_sessionkey, 0, (int)_sessionkey.Length);
+            Array.Clear(_sessionkey, 0, _sessionkey.Length);
 
             IsoDep mf = null;
             try
