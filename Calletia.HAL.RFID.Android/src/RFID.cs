@@ -980,7 +980,7 @@ namespace Calletia.HAL.RFID.Android
 
                 // Request challenge from card
                 var buffer = transceive(mf, DesfireCmd.DF_AUTHENTICATE, new byte[] { (byte)response.KeyIndex });
-                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != 0xaf))
+                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME))
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1004,7 +1004,7 @@ namespace Calletia.HAL.RFID.Android
                 Array.Copy(resp, 0, send_resp, 8, resp.Length);
 
                 buffer = transceive(mf, DesfireCmd.DF_ADDITIONAL_FRAME, send_resp);
-                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != 0x00))
+                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != DesfireStatus.DF_OPERATION_OK))
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1141,7 +1141,7 @@ namespace Calletia.HAL.RFID.Android
                 }
 
                 // write key to card
-                if (transceive(mf, DesfireCmd.DF_CHANGE_KEY, package)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_CHANGE_KEY, package)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1206,7 +1206,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_COMMIT_TRANSACTION, new byte[] { })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_COMMIT_TRANSACTION, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1272,7 +1272,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_ABORT_TRANSACTION, new byte[] { })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_ABORT_TRANSACTION, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1339,7 +1339,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-               if(transceive(mf, DesfireCmd.DF_FORMAT_PICC, new byte[] { })[0] != 0)
+               if(transceive(mf, DesfireCmd.DF_FORMAT_PICC, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1412,7 +1412,7 @@ namespace Calletia.HAL.RFID.Android
                 var appIds = new List<int>();
 
                 var buf = transceive(mf, DesfireCmd.DF_GET_APPLICATION_IDS, new byte[] { });
-                if (buf[0] != 0xaf && buf[0] != 0x00)
+                if (buf[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buf[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1424,10 +1424,10 @@ namespace Calletia.HAL.RFID.Android
                     appIds.Add(BitConverter.ToInt32(temp, 0));
                 }
 
-                while (buf[0] == 0xaf)
+                while (buf[0] == DesfireStatus.DF_ADDITIONAL_FRAME)
                 {
-                    buf = mf.Transceive(new byte[] { 0xaf });
-                    if (buf[0] != 0xaf && buf[0] != 0x00)
+                    buf = mf.Transceive(new byte[] { (byte)DesfireCmd.DF_ADDITIONAL_FRAME });
+                    if (buf[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buf[0] != DesfireStatus.DF_OPERATION_OK)
                     {
                         response.Result = RfidResult.OperationFailedIOError;
                         return;
@@ -1500,7 +1500,7 @@ namespace Calletia.HAL.RFID.Android
                 // message appId 3Bytes
                 byte[] buf = BitConverter.GetBytes(response.AppId);
                 Array.Resize(ref buf, 3);
-                if (transceive(mf, DesfireCmd.DF_SELECT_APPLICATION, buf)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_SELECT_APPLICATION, buf)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1577,7 +1577,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] appidbuffer = BitConverter.GetBytes(response.AppId);
 
-                if (mf.Transceive(new byte[] { 0xca, appidbuffer[0], appidbuffer[1], appidbuffer[2], response.Flags, (byte)response.KeyCount })[0] != 0)
+                if (mf.Transceive(new byte[] { (byte)DesfireCmd.DF_CREATE_APPLICATION, appidbuffer[0], appidbuffer[1], appidbuffer[2], response.Flags, (byte)response.KeyCount })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1647,7 +1647,7 @@ namespace Calletia.HAL.RFID.Android
                 // message appId 3Bytes
                 byte[] buf = BitConverter.GetBytes(response.AppId);
                 Array.Resize(ref buf, 3);
-                if (transceive(mf, DesfireCmd.DF_DELETE_APPLICATION, buf)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_DELETE_APPLICATION, buf)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1735,7 +1735,7 @@ namespace Calletia.HAL.RFID.Android
                 {
                     buffer = transceive(mf, DesfireCmd.DF_CREATE_STD_DATA_FILE, attributes);
                 }
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1800,7 +1800,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_DELETE_FILE, new byte[] { (byte)response.FileID })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_DELETE_FILE, new byte[] { (byte)response.FileID })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1877,7 +1877,7 @@ namespace Calletia.HAL.RFID.Android
 
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_IDS, new byte[] { });
                 onLog(LogLevel.Debug, BitConverter.ToString(buffer), callsite);
-                if (buffer[0] != 0xaf && buffer[0] != 0x00)
+                if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1887,11 +1887,11 @@ namespace Calletia.HAL.RFID.Android
                 {
                     ids.Add(buffer[i]);
                 }
-                while (buffer[0] == 0xaf)
+                while (buffer[0] == DesfireStatus.DF_ADDITIONAL_FRAME)
                 {
-                    buffer = mf.Transceive(new byte[] { 0xaf });
+                    buffer = mf.Transceive(new byte[] { (byte)DesfireCmd.DF_ADDITIONAL_FRAME });
                     onLog(LogLevel.Debug, BitConverter.ToString(buffer), callsite);
-                    if (buffer[0] != 0xaf && buffer[0] != 0x00)
+                    if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                     {
                         response.Result = RfidResult.OperationFailedIOError;
                         return;
@@ -1966,7 +1966,7 @@ namespace Calletia.HAL.RFID.Android
             try
             {
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_SETTINGS, new byte[] { (byte)response.FileID });
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1975,8 +1975,8 @@ namespace Calletia.HAL.RFID.Android
                 byte[] len;
                 switch (buffer[1])
                 {
-                    case 0x00:
-                    case 0x01:
+                    case DesfireFileTypes.DF_STANDARD_DATA_FILE:
+                    case DesfireFileTypes.DF_BACKUP_DATA_FILE:
                         len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
                         response.Size = BitConverter.ToInt32(len, 0);
                         break;
@@ -2049,7 +2049,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_SETTINGS, new byte[] { (byte)response.FileID });
                 int size = 0;
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2057,8 +2057,8 @@ namespace Calletia.HAL.RFID.Android
                 byte[] len;
                 switch (buffer[1])
                 {
-                    case 0x00:
-                    case 0x01: len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
+                    case DesfireFileTypes.DF_STANDARD_DATA_FILE:
+                    case DesfireFileTypes.DF_BACKUP_DATA_FILE: len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
                         size = BitConverter.ToInt32(len, 0);
                         break;
                     default:
@@ -2069,7 +2069,7 @@ namespace Calletia.HAL.RFID.Android
                         throw new NotSupportedException();
                 }
                 buffer = transceive(mf, DesfireCmd.DF_READ_DATA, new byte[] { (byte)response.FileID, 0, 0, 0, 0, 0, 0 });
-                if (buffer[0] != 0xAF && buffer[0] != 0x00)
+                if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2198,7 +2198,7 @@ namespace Calletia.HAL.RFID.Android
 
                 byte[] attributes = new byte[] { (byte)response.FileID, offsetbuffer[0], offsetbuffer[1], offsetbuffer[2], sizebuffer[0], sizebuffer[1], sizebuffer[2] };
 
-                if (transceive(mf, DesfireCmd.DF_WRITE_DATA, concate(attributes, encbuffer))[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_WRITE_DATA, concate(attributes, encbuffer))[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2359,7 +2359,7 @@ namespace Calletia.HAL.RFID.Android
                 {
                     throw;
                 }
-                if (rec[0] != 0xaf && rec[0] != 0x00)
+                if (rec[0] != DesfireStatus.DF_ADDITIONAL_FRAME && rec[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     this.onLog(LogLevel.Error, String.Format("Message: {0:X} Staus: {1:X} {2} len: {3}", cmd, rec[0], DesfireStatus.ToString(rec[0]), rec.Length), "transceive()");
                 }
@@ -2413,7 +2413,7 @@ namespace Calletia.HAL.RFID.Android
             byte[] buffer = null;
             try
             {
-                buffer = mf.Transceive(new byte[] { 0x60 });
+                buffer = mf.Transceive(new byte[] { ULEV1_VERSION });
                 onLog(LogLevel.Informational, BitConverter.ToString(buffer), callsite);
             }
             catch (Exception ex)
