@@ -990,17 +990,17 @@ namespace Calletia.HAL.RFID.Android
                 var randa = new byte[8];
                 var rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
                 rng.GetBytes(randa);
-                var encbz = ascipher.DoFinal(randa);
-                var encc = ascipher.DoFinal(buffer, 1, buffer.Length - 1);
+                var encRanda = ascipher.DoFinal(randa);
+                var randb = ascipher.DoFinal(buffer, 1, buffer.Length - 1);
 
                 // rotate encrypted challenge from card by 1 Byte and xor it with encrypted random
                 // random challenge is encrypted and send back to card
-                var tmp = leftShift(encc);
-                tmp = xorBytes(encbz, tmp);
+                var tmp = leftShift(randb);
+                tmp = xorBytes(encRanda, tmp);
                 var resp = ascipher.DoFinal(tmp);
 
                 var send_resp = new byte[16];
-                Array.Copy(encbz, 0, send_resp, 0, encbz.Length);
+                Array.Copy(encRanda, 0, send_resp, 0, encRanda.Length);
                 Array.Copy(resp, 0, send_resp, 8, resp.Length);
 
                 buffer = transceive(mf, DesfireCmd.DF_ADDITIONAL_FRAME, send_resp);
@@ -1025,16 +1025,16 @@ namespace Calletia.HAL.RFID.Android
                     // DES - 8bytes
                     Array.Resize(ref _sessionkey, 8);
                     Array.Copy(randa, 0, _sessionkey, 0, 4);                // session key  MSB 
-                    Array.Copy(encc, 0, _sessionkey, 4, 4);                 //     key  LSB
+                    Array.Copy(randb, 0, _sessionkey, 4, 4);                //     key  LSB
                 }
                 else
                 {
                     // 2K3DES - 16bytes
                     Array.Resize(ref _sessionkey, 16);
                     Array.Copy(randa, 0, _sessionkey, 0, 4);                // session key  MSB
-                    Array.Copy(encc, 0, _sessionkey, 4, 4);                 //     key  LMB1
+                    Array.Copy(randb, 0, _sessionkey, 4, 4);                //     key  LMB1
                     Array.Copy(randa, 4, _sessionkey, 8, 4);                //     key  LMB2
-                    Array.Copy(encc, 4, _sessionkey, 12, 4);                //     key  LSB 
+                    Array.Copy(randb, 4, _sessionkey, 12, 4);               //     key  LSB 
                 }
                 response.Result = RfidResult.OperationSucceeded;
             }
@@ -2215,25 +2215,25 @@ namespace Calletia.HAL.RFID.Android
 
         private byte[] decryptForSend(byte[] buffer)
         {
-            Cipher encipher = null;
+            Cipher decipher = null;
             if (_sessionkey.Length == 8)
             {
-                encipher = Cipher.GetInstance("DES/CBC/NoPadding", "BC");
-                encipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DES"), new IvParameterSpec(new byte[8]));
+                decipher = Cipher.GetInstance("DES/CBC/NoPadding", "BC");
+                decipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DES"), new IvParameterSpec(new byte[8]));
             }
             else
             {
-                encipher = Cipher.GetInstance("DESede/CBC/NoPadding", "BC");
-                encipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DESede"), new IvParameterSpec(new byte[8]));
+                decipher = Cipher.GetInstance("DESede/CBC/NoPadding", "BC");
+                decipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DESede"), new IvParameterSpec(new byte[8]));
             }
-            byte[] challenge = new byte[8];
+            byte[] previous = new byte[8];
             byte[] buf = new byte[8];
             for (int i = 0; i < buffer.Length; i += 8)
             {
                 Array.Copy(buffer, i, buf, 0, buf.Length);
-                buf = xorBytes(challenge, buf);
-                challenge = encipher.DoFinal(buf);
-                Array.Copy(challenge, 0, buffer, i, challenge.Length);
+                buf = xorBytes(previous, buf);
+                previous = decipher.DoFinal(buf);
+                Array.Copy(previous, 0, buffer, i, previous.Length);
             }
             return buffer;
         }
