@@ -995,7 +995,7 @@ namespace Calletia.HAL.RFID.Android
 
                 // rotate encrypted challenge from card by 1 Byte and xor it with encrypted random
                 // random challenge is encrypted and send back to card
-                var tmp = leftShift(randb);
+                var tmp = rotateLeft(randb);
                 tmp = xorBytes(encRanda, tmp);
                 var resp = ascipher.DoFinal(tmp);
 
@@ -1012,7 +1012,7 @@ namespace Calletia.HAL.RFID.Android
 
                 // Check reply from card
                 var rnotshifted = ascipher.DoFinal(buffer, 1, 8);
-                var rcard = rightShift(rnotshifted);
+                var rcard = rotateRight(rnotshifted);
                 if (!CompareArrays<byte>(randa, rcard))
                 {
                     response.Result = RfidResult.OperationFailedAuthenticate;
@@ -2307,7 +2307,7 @@ namespace Calletia.HAL.RFID.Android
             }
             return keydata;
         }
-        private byte[] leftShift(byte[] data)
+        private byte[] rotateLeft(byte[] data)
         {
             byte[] ret = new byte[data.Length];
             ret[data.Length - 1] = data[0];
@@ -2318,7 +2318,7 @@ namespace Calletia.HAL.RFID.Android
             return ret;
         }
 
-        private byte[] rightShift(byte[] data)
+        private byte[] rotateRight(byte[] data)
         {
             byte[] ret = new byte[data.Length];
             ret[0] = data[data.Length - 1];
