@@ -694,8 +694,8 @@ namespace Calletia.HAL.RFID.Android
             {
                 _tag = (global::Android.Nfc.Tag)tag;
 
-                var guid = _tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 _newTagEvent.Set();
             }
@@ -805,22 +805,22 @@ namespace Calletia.HAL.RFID.Android
                     }
                 }
 
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 if (_bTag is MifareClassic)
                 {
                     if (((MifareClassic)_bTag).Size == 1024)
                     {
                         // Block "3" (0,1,2,3) and "7" eines Sektors sind Schlüssel - kein Zugriff!
-                        response.TagInfo = new TagInfo(ChipType.MifareClassic1k, guid);
+                        response.TagInfo = new TagInfo(ChipType.MifareClassic1k, uid);
                         response.Result = RfidResult.OperationSucceeded;
                         return;
                     }
                     else if (((MifareClassic)_bTag).Size == 2048)
                     {
                         // Block "3" (0,1,2,3) und "7" eines Sektors sind Schlüssel - kein Zugriff!
-                        response.TagInfo = new TagInfo(ChipType.MifareClassic2k, guid);
+                        response.TagInfo = new TagInfo(ChipType.MifareClassic2k, uid);
                         response.Result = RfidResult.OperationSucceeded;
                         return;
                     }
@@ -828,13 +828,13 @@ namespace Calletia.HAL.RFID.Android
                 else if (_bTag is IsoDep)
                 {
                     // kein Zugriff auf "rohe" Daten
-                    response.TagInfo = new TagInfo(ChipType.MifareDesfireEV1, guid);
+                    response.TagInfo = new TagInfo(ChipType.MifareDesfireEV1, uid);
                     response.Result = RfidResult.OperationSucceeded;
                     return;
                 }
                 else if (_bTag is MifareUltralight)
                 {
-                    response.TagInfo = new TagInfo(ChipType.MifareUltralight, guid);
+                    response.TagInfo = new TagInfo(ChipType.MifareUltralight, uid);
                     response.Result = RfidResult.OperationSucceeded;
                     return;
                 }
@@ -1104,8 +1104,8 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 byte[] buffer = new byte[24];
 
@@ -1130,8 +1130,8 @@ namespace Calletia.HAL.RFID.Android
                 package[0] = (byte)response.KeyIndex;
                 Array.Copy(buffer, 0, package, 1, buffer.Length);
 
-                guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 System.Threading.Thread.Sleep(100);
 
@@ -2174,8 +2174,8 @@ namespace Calletia.HAL.RFID.Android
             try
             {
 
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
 
                 // add crc
