@@ -227,7 +227,7 @@ namespace Calletia.HAL
 
                 // The byte count is not returned; true means only that no exception occurred, and
                 // the buffer may be partly filled.
-                _port.InputStream.Read(buf, 0, buf.Length);
+                _ = _port.InputStream.Read(buf, 0, buf.Length);
                 return true;
                 
             }
