@@ -694,8 +694,8 @@ namespace Calletia.HAL.RFID.Android
             {
                 _tag = (global::Android.Nfc.Tag)tag;
 
-                var guid = _tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 _newTagEvent.Set();
             }
@@ -805,22 +805,22 @@ namespace Calletia.HAL.RFID.Android
                     }
                 }
 
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 if (_bTag is MifareClassic)
                 {
                     if (((MifareClassic)_bTag).Size == 1024)
                     {
                         // Block "3" (0,1,2,3) and "7" eines Sektors sind Schlüssel - kein Zugriff!
-                        response.TagInfo = new TagInfo(ChipType.MifareClassic1k, guid);
+                        response.TagInfo = new TagInfo(ChipType.MifareClassic1k, uid);
                         response.Result = RfidResult.OperationSucceeded;
                         return;
                     }
                     else if (((MifareClassic)_bTag).Size == 2048)
                     {
                         // Block "3" (0,1,2,3) und "7" eines Sektors sind Schlüssel - kein Zugriff!
-                        response.TagInfo = new TagInfo(ChipType.MifareClassic2k, guid);
+                        response.TagInfo = new TagInfo(ChipType.MifareClassic2k, uid);
                         response.Result = RfidResult.OperationSucceeded;
                         return;
                     }
@@ -828,13 +828,13 @@ namespace Calletia.HAL.RFID.Android
                 else if (_bTag is IsoDep)
                 {
                     // kein Zugriff auf "rohe" Daten
-                    response.TagInfo = new TagInfo(ChipType.MifareDesfireEV1, guid);
+                    response.TagInfo = new TagInfo(ChipType.MifareDesfireEV1, uid);
                     response.Result = RfidResult.OperationSucceeded;
                     return;
                 }
                 else if (_bTag is MifareUltralight)
                 {
-                    response.TagInfo = new TagInfo(ChipType.MifareUltralight, guid);
+                    response.TagInfo = new TagInfo(ChipType.MifareUltralight, uid);
                     response.Result = RfidResult.OperationSucceeded;
                     return;
                 }
@@ -952,7 +952,7 @@ namespace Calletia.HAL.RFID.Android
                 return;
             }
 
-            Array.Clear(_sessionkey, 0, (int)_sessionkey.Length);
+            Array.Clear(_sessionkey, 0, _sessionkey.Length);
 
             IsoDep mf = null;
             try
@@ -980,7 +980,7 @@ namespace Calletia.HAL.RFID.Android
 
                 // Request challenge from card
                 var buffer = transceive(mf, DesfireCmd.DF_AUTHENTICATE, new byte[] { (byte)response.KeyIndex });
-                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != 0xaf))
+                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME))
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -990,21 +990,21 @@ namespace Calletia.HAL.RFID.Android
                 var randa = new byte[8];
                 var rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
                 rng.GetBytes(randa);
-                var encbz = ascipher.DoFinal(randa);
-                var encc = ascipher.DoFinal(buffer, 1, buffer.Length - 1);
+                var encRanda = ascipher.DoFinal(randa);
+                var randb = ascipher.DoFinal(buffer, 1, buffer.Length - 1);
 
                 // rotate encrypted challenge from card by 1 Byte and xor it with encrypted random
                 // random challenge is encrypted and send back to card
-                var tmp = leftShift(encc);
-                tmp = xorBytes(encbz, tmp);
+                var tmp = rotateLeft(randb);
+                tmp = xorBytes(encRanda, tmp);
                 var resp = ascipher.DoFinal(tmp);
 
                 var send_resp = new byte[16];
-                Array.Copy(encbz, 0, send_resp, 0, encbz.Length);
+                Array.Copy(encRanda, 0, send_resp, 0, encRanda.Length);
                 Array.Copy(resp, 0, send_resp, 8, resp.Length);
 
                 buffer = transceive(mf, DesfireCmd.DF_ADDITIONAL_FRAME, send_resp);
-                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != 0x00))
+                if ((buffer == null) || (buffer.Length != 9) || (buffer[0] != DesfireStatus.DF_OPERATION_OK))
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1012,7 +1012,7 @@ namespace Calletia.HAL.RFID.Android
 
                 // Check reply from card
                 var rnotshifted = ascipher.DoFinal(buffer, 1, 8);
-                var rcard = rightShift(rnotshifted);
+                var rcard = rotateRight(rnotshifted);
                 if (!CompareArrays<byte>(randa, rcard))
                 {
                     response.Result = RfidResult.OperationFailedAuthenticate;
@@ -1025,16 +1025,16 @@ namespace Calletia.HAL.RFID.Android
                     // DES - 8bytes
                     Array.Resize(ref _sessionkey, 8);
                     Array.Copy(randa, 0, _sessionkey, 0, 4);                // session key  MSB 
-                    Array.Copy(encc, 0, _sessionkey, 4, 4);                 //     key  LSB
+                    Array.Copy(randb, 0, _sessionkey, 4, 4);                //     key  LSB
                 }
                 else
                 {
                     // 2K3DES - 16bytes
                     Array.Resize(ref _sessionkey, 16);
                     Array.Copy(randa, 0, _sessionkey, 0, 4);                // session key  MSB
-                    Array.Copy(encc, 0, _sessionkey, 4, 4);                 //     key  LMB1
+                    Array.Copy(randb, 0, _sessionkey, 4, 4);                //     key  LMB1
                     Array.Copy(randa, 4, _sessionkey, 8, 4);                //     key  LMB2
-                    Array.Copy(encc, 4, _sessionkey, 12, 4);                //     key  LSB 
+                    Array.Copy(randb, 4, _sessionkey, 12, 4);               //     key  LSB 
                 }
                 response.Result = RfidResult.OperationSucceeded;
             }
@@ -1104,8 +1104,8 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 byte[] buffer = new byte[24];
 
@@ -1130,8 +1130,8 @@ namespace Calletia.HAL.RFID.Android
                 package[0] = (byte)response.KeyIndex;
                 Array.Copy(buffer, 0, package, 1, buffer.Length);
 
-                guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
                 System.Threading.Thread.Sleep(100);
 
@@ -1141,7 +1141,7 @@ namespace Calletia.HAL.RFID.Android
                 }
 
                 // write key to card
-                if (transceive(mf, DesfireCmd.DF_CHANGE_KEY, package)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_CHANGE_KEY, package)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1206,7 +1206,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_COMMIT_TRANSACTION, new byte[] { })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_COMMIT_TRANSACTION, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1272,7 +1272,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_ABORT_TRANSACTION, new byte[] { })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_ABORT_TRANSACTION, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1339,7 +1339,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-               if(transceive(mf, DesfireCmd.DF_FORMAT_PICC, new byte[] { })[0] != 0)
+               if(transceive(mf, DesfireCmd.DF_FORMAT_PICC, new byte[] { })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1412,7 +1412,7 @@ namespace Calletia.HAL.RFID.Android
                 var appIds = new List<int>();
 
                 var buf = transceive(mf, DesfireCmd.DF_GET_APPLICATION_IDS, new byte[] { });
-                if (buf[0] != 0xaf && buf[0] != 0x00)
+                if (buf[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buf[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1424,10 +1424,10 @@ namespace Calletia.HAL.RFID.Android
                     appIds.Add(BitConverter.ToInt32(temp, 0));
                 }
 
-                while (buf[0] == 0xaf)
+                while (buf[0] == DesfireStatus.DF_ADDITIONAL_FRAME)
                 {
-                    buf = mf.Transceive(new byte[] { 0xaf });
-                    if (buf[0] != 0xaf && buf[0] != 0x00)
+                    buf = mf.Transceive(new byte[] { (byte)DesfireCmd.DF_ADDITIONAL_FRAME });
+                    if (buf[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buf[0] != DesfireStatus.DF_OPERATION_OK)
                     {
                         response.Result = RfidResult.OperationFailedIOError;
                         return;
@@ -1475,7 +1475,7 @@ namespace Calletia.HAL.RFID.Android
             }
 
             response.Result = default(RfidResult);
-            Array.Clear(_sessionkey, 0, (int)_sessionkey.Length);
+            Array.Clear(_sessionkey, 0, _sessionkey.Length);
 
             IsoDep mf = null;
             try
@@ -1500,7 +1500,7 @@ namespace Calletia.HAL.RFID.Android
                 // message appId 3Bytes
                 byte[] buf = BitConverter.GetBytes(response.AppId);
                 Array.Resize(ref buf, 3);
-                if (transceive(mf, DesfireCmd.DF_SELECT_APPLICATION, buf)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_SELECT_APPLICATION, buf)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1577,7 +1577,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] appidbuffer = BitConverter.GetBytes(response.AppId);
 
-                if (mf.Transceive(new byte[] { 0xca, appidbuffer[0], appidbuffer[1], appidbuffer[2], response.Flags, (byte)response.KeyCount })[0] != 0)
+                if (mf.Transceive(new byte[] { (byte)DesfireCmd.DF_CREATE_APPLICATION, appidbuffer[0], appidbuffer[1], appidbuffer[2], response.Flags, (byte)response.KeyCount })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1647,7 +1647,7 @@ namespace Calletia.HAL.RFID.Android
                 // message appId 3Bytes
                 byte[] buf = BitConverter.GetBytes(response.AppId);
                 Array.Resize(ref buf, 3);
-                if (transceive(mf, DesfireCmd.DF_DELETE_APPLICATION, buf)[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_DELETE_APPLICATION, buf)[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1735,7 +1735,7 @@ namespace Calletia.HAL.RFID.Android
                 {
                     buffer = transceive(mf, DesfireCmd.DF_CREATE_STD_DATA_FILE, attributes);
                 }
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1800,7 +1800,7 @@ namespace Calletia.HAL.RFID.Android
 
             try
             {
-                if (transceive(mf, DesfireCmd.DF_DELETE_FILE, new byte[] { (byte)response.FileID })[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_DELETE_FILE, new byte[] { (byte)response.FileID })[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1877,7 +1877,7 @@ namespace Calletia.HAL.RFID.Android
 
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_IDS, new byte[] { });
                 onLog(LogLevel.Debug, BitConverter.ToString(buffer), callsite);
-                if (buffer[0] != 0xaf && buffer[0] != 0x00)
+                if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1887,11 +1887,11 @@ namespace Calletia.HAL.RFID.Android
                 {
                     ids.Add(buffer[i]);
                 }
-                while (buffer[0] == 0xaf)
+                while (buffer[0] == DesfireStatus.DF_ADDITIONAL_FRAME)
                 {
-                    buffer = mf.Transceive(new byte[] { 0xaf });
+                    buffer = mf.Transceive(new byte[] { (byte)DesfireCmd.DF_ADDITIONAL_FRAME });
                     onLog(LogLevel.Debug, BitConverter.ToString(buffer), callsite);
-                    if (buffer[0] != 0xaf && buffer[0] != 0x00)
+                    if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                     {
                         response.Result = RfidResult.OperationFailedIOError;
                         return;
@@ -1966,7 +1966,7 @@ namespace Calletia.HAL.RFID.Android
             try
             {
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_SETTINGS, new byte[] { (byte)response.FileID });
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -1975,8 +1975,8 @@ namespace Calletia.HAL.RFID.Android
                 byte[] len;
                 switch (buffer[1])
                 {
-                    case 0x00:
-                    case 0x01:
+                    case DesfireFileTypes.DF_STANDARD_DATA_FILE:
+                    case DesfireFileTypes.DF_BACKUP_DATA_FILE:
                         len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
                         response.Size = BitConverter.ToInt32(len, 0);
                         break;
@@ -2049,7 +2049,7 @@ namespace Calletia.HAL.RFID.Android
             {
                 byte[] buffer = transceive(mf, DesfireCmd.DF_GET_FILE_SETTINGS, new byte[] { (byte)response.FileID });
                 int size = 0;
-                if (buffer[0] != 0)
+                if (buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2057,8 +2057,8 @@ namespace Calletia.HAL.RFID.Android
                 byte[] len;
                 switch (buffer[1])
                 {
-                    case 0x00:
-                    case 0x01: len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
+                    case DesfireFileTypes.DF_STANDARD_DATA_FILE:
+                    case DesfireFileTypes.DF_BACKUP_DATA_FILE: len = new byte[] { buffer[5], buffer[6], buffer[7], 0x00 };
                         size = BitConverter.ToInt32(len, 0);
                         break;
                     default:
@@ -2069,7 +2069,7 @@ namespace Calletia.HAL.RFID.Android
                         throw new NotSupportedException();
                 }
                 buffer = transceive(mf, DesfireCmd.DF_READ_DATA, new byte[] { (byte)response.FileID, 0, 0, 0, 0, 0, 0 });
-                if (buffer[0] != 0xAF && buffer[0] != 0x00)
+                if (buffer[0] != DesfireStatus.DF_ADDITIONAL_FRAME && buffer[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2174,8 +2174,8 @@ namespace Calletia.HAL.RFID.Android
             try
             {
 
-                var guid = _bTag.Tag.GetId();
-                onLog(LogLevel.Informational, BitConverter.ToString(guid).Replace("-", string.Empty), callsite);
+                var uid = _bTag.Tag.GetId();
+                onLog(LogLevel.Informational, BitConverter.ToString(uid).Replace("-", string.Empty), callsite);
 
 
                 // add crc
@@ -2198,7 +2198,7 @@ namespace Calletia.HAL.RFID.Android
 
                 byte[] attributes = new byte[] { (byte)response.FileID, offsetbuffer[0], offsetbuffer[1], offsetbuffer[2], sizebuffer[0], sizebuffer[1], sizebuffer[2] };
 
-                if (transceive(mf, DesfireCmd.DF_WRITE_DATA, concate(attributes, encbuffer))[0] != 0)
+                if (transceive(mf, DesfireCmd.DF_WRITE_DATA, concate(attributes, encbuffer))[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     response.Result = RfidResult.OperationFailedIOError;
                     return;
@@ -2215,25 +2215,25 @@ namespace Calletia.HAL.RFID.Android
 
         private byte[] decryptForSend(byte[] buffer)
         {
-            Cipher encipher = null;
+            Cipher decipher = null;
             if (_sessionkey.Length == 8)
             {
-                encipher = Cipher.GetInstance("DES/CBC/NoPadding", "BC");
-                encipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DES"), new IvParameterSpec(new byte[8]));
+                decipher = Cipher.GetInstance("DES/CBC/NoPadding", "BC");
+                decipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DES"), new IvParameterSpec(new byte[8]));
             }
             else
             {
-                encipher = Cipher.GetInstance("DESede/CBC/NoPadding", "BC");
-                encipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DESede"), new IvParameterSpec(new byte[8]));
+                decipher = Cipher.GetInstance("DESede/CBC/NoPadding", "BC");
+                decipher.Init(CipherMode.DecryptMode, new SecretKeySpec(_sessionkey, "DESede"), new IvParameterSpec(new byte[8]));
             }
-            byte[] challenge = new byte[8];
+            byte[] previous = new byte[8];
             byte[] buf = new byte[8];
             for (int i = 0; i < buffer.Length; i += 8)
             {
                 Array.Copy(buffer, i, buf, 0, buf.Length);
-                buf = xorBytes(challenge, buf);
-                challenge = encipher.DoFinal(buf);
-                Array.Copy(challenge, 0, buffer, i, challenge.Length);
+                buf = xorBytes(previous, buf);
+                previous = decipher.DoFinal(buf);
+                Array.Copy(previous, 0, buffer, i, previous.Length);
             }
             return buffer;
         }
@@ -2307,7 +2307,7 @@ namespace Calletia.HAL.RFID.Android
             }
             return keydata;
         }
-        private byte[] leftShift(byte[] data)
+        private byte[] rotateLeft(byte[] data)
         {
             byte[] ret = new byte[data.Length];
             ret[data.Length - 1] = data[0];
@@ -2318,7 +2318,7 @@ namespace Calletia.HAL.RFID.Android
             return ret;
         }
 
-        private byte[] rightShift(byte[] data)
+        private byte[] rotateRight(byte[] data)
         {
             byte[] ret = new byte[data.Length];
             ret[0] = data[data.Length - 1];
@@ -2359,7 +2359,7 @@ namespace Calletia.HAL.RFID.Android
                 {
                     throw;
                 }
-                if (rec[0] != 0xaf && rec[0] != 0x00)
+                if (rec[0] != DesfireStatus.DF_ADDITIONAL_FRAME && rec[0] != DesfireStatus.DF_OPERATION_OK)
                 {
                     this.onLog(LogLevel.Error, String.Format("Message: {0:X} Staus: {1:X} {2} len: {3}", cmd, rec[0], DesfireStatus.ToString(rec[0]), rec.Length), "transceive()");
                 }
@@ -2413,7 +2413,7 @@ namespace Calletia.HAL.RFID.Android
             byte[] buffer = null;
             try
             {
-                buffer = mf.Transceive(new byte[] { 0x60 });
+                buffer = mf.Transceive(new byte[] { ULEV1_VERSION });
                 onLog(LogLevel.Informational, BitConverter.ToString(buffer), callsite);
             }
             catch (Exception ex)
