@@ -175,7 +175,7 @@ namespace pelsalin
                         return false;
 
                     // delete files, if package is installed or equal to our version
-                    PackageInfo pi1 = Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Application.Context.PackageName, PackageInfoFlags.MetaData);
+                    PackageInfo installedPackage = Application.Context.ApplicationContext.PackageManager.GetPackageInfo(Application.Context.PackageName, PackageInfoFlags.MetaData);
                     foreach (var file in files)
                     {
                         // Refresh drops cached file state so a file removed since the listing is
@@ -185,13 +185,13 @@ namespace pelsalin
                         {
                             try
                             {
-                                PackageInfo pi2 = null;
-                                pi2 = Application.Context.ApplicationContext.PackageManager.GetPackageArchiveInfo(file.FullName, PackageInfoFlags.MetaData);
-                                Log.OnLog(LogLevel.Info, $"{file.FullName} package: {pi2?.PackageName ?? "?"} {pi2?.VersionName ?? "?"} {pi2?.VersionCode ?? 0}", callsite);
+                                PackageInfo packageArchive = null;
+                                packageArchive = Application.Context.ApplicationContext.PackageManager.GetPackageArchiveInfo(file.FullName, PackageInfoFlags.MetaData);
+                                Log.OnLog(LogLevel.Info, $"{file.FullName} package: {packageArchive?.PackageName ?? "?"} {packageArchive?.VersionName ?? "?"} {packageArchive?.VersionCode ?? 0}", callsite);
 
                                 // A file whose archive info cannot be read is deleted like an old
                                 // version; equal version codes are deleted too.
-                                if (pi2 == null || pi2.VersionCode <= pi1.VersionCode)
+                                if (packageArchive == null || packageArchive.VersionCode <= installedPackage.VersionCode)
                                 {
                                     Log.OnLog(LogLevel.Info, $"delete...", callsite);
                                     file.Delete();
@@ -402,9 +402,9 @@ namespace pelsalin
             logger = new FileLogger(Path.Combine(AppDataDirectory, "log", "profiShop_{0}.log"), 15 * 60 * 1000, 40);
             if (Debugger.IsAttached)
             {
-                var ol = new MultiLogger(logger);
-                ol.Attach(new DebugLogger());
-                logger = ol;
+                var multiLogger = new MultiLogger(logger);
+                multiLogger.Attach(new DebugLogger());
+                logger = multiLogger;
             }
             Xamarin.Forms.DependencyService.RegisterSingleton<ILogger>(logger);
 
@@ -440,8 +440,8 @@ namespace pelsalin
             int autoTimeZone = Android.Provider.Settings.Global.GetInt(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Global.AutoTimeZone, 0);
             logger.Write(LogLevel.Info, $"autoTime={autoTime} autoTimeZone={autoTimeZone}", callsite);
 
-            string ntpServer1 = Android.Provider.Settings.Global.GetString(this.ContentResolver, "NTP_SERVER");
-            logger.Write(LogLevel.Info, $"Settings.Global.NTP_SERVER={ntpServer1}", callsite);
+            string ntpServer = Android.Provider.Settings.Global.GetString(this.ContentResolver, "NTP_SERVER");
+            logger.Write(LogLevel.Info, $"Settings.Global.NTP_SERVER={ntpServer}", callsite);
 
 
             // plattformspezifische bibliotheken zuordnen
@@ -541,17 +541,17 @@ namespace pelsalin
                 {
                     // Permissions already granted are not asked again; if none are denied the
                     // callback runs at once with an empty list.
-                    var ret = CheckSelfPermission(requestedPermission);
+                    var permissionState = CheckSelfPermission(requestedPermission);
                     try
                     {
                         // Only the log needs the lookup, which throws for a permission this OS
                         // version does not define.
                         var permissionInfo = Android.App.Application.Context.ApplicationContext.PackageManager.GetPermissionInfo(requestedPermission, PackageInfoFlags.MetaData);
-                        Log.OnLog(LogLevel.Info, $"{requestedPermission} {ret} {permissionInfo.Protection} {permissionInfo.ProtectionFlags} ", callsite);
+                        Log.OnLog(LogLevel.Info, $"{requestedPermission} {permissionState} {permissionInfo.Protection} {permissionInfo.ProtectionFlags} ", callsite);
                     }
                     catch { }
 
-                    if (ret == Permission.Denied)
+                    if (permissionState == Permission.Denied)
                     {
                         neededPermissions.Add(requestedPermission);
                     }
