@@ -168,8 +168,7 @@ namespace pelsalin
                 // kopierte paketdateien löschen
                 string pattern = "profi*.apk";
                 var directory = new DirectoryInfo(Path.Combine(this.AppDataDirectory, "packages"));
-                FileInfo[] files = null;
-                files = directory.GetFiles(pattern);
+                FileInfo[] files = directory.GetFiles(pattern);
                 {
                     if (files.Length == 0)
                         return false;
@@ -185,8 +184,7 @@ namespace pelsalin
                         {
                             try
                             {
-                                PackageInfo packageArchive = null;
-                                packageArchive = Application.Context.ApplicationContext.PackageManager.GetPackageArchiveInfo(file.FullName, PackageInfoFlags.MetaData);
+                                PackageInfo packageArchive = Application.Context.ApplicationContext.PackageManager.GetPackageArchiveInfo(file.FullName, PackageInfoFlags.MetaData);
                                 Log.OnLog(LogLevel.Info, $"{file.FullName} package: {packageArchive?.PackageName ?? "?"} {packageArchive?.VersionName ?? "?"} {packageArchive?.VersionCode ?? 0}", callsite);
 
                                 // A file whose archive info cannot be read is deleted like an old
@@ -228,8 +226,7 @@ namespace pelsalin
             {
                 string pattern = "profi*.apk";
                 var directory = new DirectoryInfo(Path.Combine(this.AppDataDirectory, "packages"));
-                FileInfo[] files = null;
-                files = directory.GetFiles(pattern);
+                FileInfo[] files = directory.GetFiles(pattern);
                 {
                     if (files.Length == 0)
                         return;
@@ -396,10 +393,9 @@ namespace pelsalin
             Android.App.Application.Context.GetExternalFilesDir("data");
             Android.App.Application.Context.GetExternalFilesDir("packages");
 
-            ILogger logger = null;
             // The pattern's placeholder and the 15 min interval with count 40 are interpreted by
             // FileLogger.
-            logger = new FileLogger(Path.Combine(AppDataDirectory, "log", "profiShop_{0}.log"), 15 * 60 * 1000, 40);
+            ILogger logger = new FileLogger(Path.Combine(AppDataDirectory, "log", "profiShop_{0}.log"), 15 * 60 * 1000, 40);
             if (Debugger.IsAttached)
             {
                 var multiLogger = new MultiLogger(logger);
@@ -411,7 +407,7 @@ namespace pelsalin
 
             logger.Write(LogLevel.Info, Environment.OSVersion.Platform.ToString(), callsite);
             logger.Write(LogLevel.Info, Environment.OSVersion.Version.ToString(), callsite);
-            logger.Write(LogLevel.Info, Environment.MachineName.ToString(), callsite);
+            logger.Write(LogLevel.Info, Environment.MachineName, callsite);
             logger.Write(LogLevel.Info, Environment.Version.ToString(), callsite); // processor architecture!
 
             logger.Write(LogLevel.Info, Android.App.Application.Context.PackageName, callsite);
