@@ -152,11 +152,11 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
         // Message code 1 asks the service to print the PDF held under the "pdfData" key; ReplyTo
         // routes any answer to the callback thread.
-        var responseMessage = Message.Obtain(null, 1, 0, 0);
-        responseMessage.ReplyTo = _returnChannel;
-        responseMessage.Data = bundle;
+        var printMessage = Message.Obtain(null, 1, 0, 0);
+        printMessage.ReplyTo = _returnChannel;
+        printMessage.Data = bundle;
 
-        _messenger.Send(responseMessage);
+        _messenger.Send(printMessage);
     }
 
 
@@ -213,7 +213,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
     internal LinearLayout CreateView(string escReceipt, Context context)
     {
-        LinearLayout l = CreateLayout(context);
+        LinearLayout pageLayout = CreateLayout(context);
         LinearLayout row = CreateRow(context);
 
         // CRLF is folded to a single LF first so that each line break ends exactly one row; a lone
@@ -267,7 +267,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
                     row.AddView(CreateTextView(context));
                 }
 
-                l.AddView(row);
+                pageLayout.AddView(row);
                 row = CreateRow(context);
                 continue;
             }
@@ -319,7 +319,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
             }
         }
 
-        return l;
+        return pageLayout;
 
     }
 
