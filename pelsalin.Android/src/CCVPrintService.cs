@@ -326,14 +326,13 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     private LinearLayout CreateLayout(Context context)
     {
         var layout = new LinearLayout(context) { Orientation = Orientation.Vertical };
-        var x = layout;
         var lparam = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
         lparam.BottomMargin = 0;
         lparam.TopMargin = 0;
         lparam.MarginStart = 0;
         lparam.LeftMargin = 0;
         lparam.RightMargin = 0;
-        x.LayoutParameters = lparam;
+        layout.LayoutParameters = lparam;
         layout.DividerPadding = 0;
         layout.SetBackgroundColor(Color.White);
         layout.SetPadding(0, 0, 0, 0);
@@ -345,14 +344,13 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     private LinearLayout CreateRow(Context context)
     {
         var layout = new LinearLayout(context) { Orientation = Orientation.Horizontal };
-        var x = layout;
         var lparam = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
         lparam.BottomMargin = 0;
         lparam.TopMargin = 0;
         lparam.MarginStart = 0;
         lparam.LeftMargin = 0;
         lparam.RightMargin = 0;
-        x.LayoutParameters = lparam;
+        layout.LayoutParameters = lparam;
         layout.DividerPadding = 0;
         layout.SetBackgroundColor(Color.White);
         layout.SetPadding(0, 0, 0, 0);
@@ -370,7 +368,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     )
     {
         var textView = new TextView(context);
-        textView.LayoutParameters = new ViewGroup.LayoutParams(-2, -2);
+        textView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
         textView.Text = text;
         textView.SetTypeface(
             Typeface.Monospace,
