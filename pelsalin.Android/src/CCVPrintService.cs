@@ -161,11 +161,11 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
 
     const int PAPER_WIDTH_PX = 256;
-    const int PAPER_WIDTH_MILS = 2244; // A920 58mm printer = 2244 mils
     /// <summary>
     /// Page width in mils is 2244, i.e. 2244 / 1000 * 25.4 ≈ 57 mm, matching the 58 mm paper roll;
     /// the page height of 8976 mils is exactly four times that width.
     /// </summary>
+    const int PAPER_WIDTH_MILS = 2244; // A920 58mm printer = 2244 mils
     const char ESC = (char)27;
     const int TEXT_SIZE = 8;
     const char LINEFEED = (char)10;
