@@ -26,7 +26,7 @@ namespace pelsalin
         private int _activeAlias = 0;
         private int? _pendingAlias = null;
 
-        public int ActiveCustomizationId => (int)(_pendingAlias ?? _activeAlias);
+        public int ActiveCustomizationId => _pendingAlias ?? _activeAlias;
         public string CustomizedIconFile => $"icon_{ActiveCustomizationId}.png";
         public string CustomizedSplashFile => $"splash_{ActiveCustomizationId}.png";
 
