@@ -62,7 +62,7 @@ namespace pelsalin
                 return false;
             }
            
-            var INotifyHelper = DependencyService.Get<INotifyHelper>();
+            var notifyHelper = DependencyService.Get<INotifyHelper>();
             var notification = new Notification()
             {
                 Id = 84,
@@ -72,7 +72,7 @@ namespace pelsalin
                 Progress = 0,
                 ProgressMax = 0
             };
-            INotifyHelper.BuildAndNotify(notification);
+            notifyHelper.BuildAndNotify(notification);
 
             Task.Factory.StartNew(() =>
             {
@@ -101,7 +101,7 @@ namespace pelsalin
 
                 notification.Text = $"{(_service.ISsuccessfullyCompleted ? pelsalin.Properties.Resources.txt_finished_at + " - " : pelsalin.Properties.Resources.txt_cancelled_at)} {DateTime.Now.ToShortTimeString()}";
                 notification.ProgressIndeterminate = false;
-                INotifyHelper.BuildAndNotify(notification);
+                notifyHelper.BuildAndNotify(notification);
 
                 // service must in every case call JobFinished
                 this.JobFinished(jp, false);
