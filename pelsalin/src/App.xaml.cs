@@ -34,11 +34,11 @@ namespace pelsalin
             DependencyService.Resolve<BaseView.IHelper>().Init();
 
             var helper = DependencyService.Resolve<IPlatformHelper>();
-            helper.RequestedPermissions(n => 
+            helper.RequestedPermissions(refusedPermissions => 
             {
-                // A non-empty n means some permission was refused; null or empty lets startup go
+                // A non-empty list means some permission was refused; null or empty lets startup go
                 // on.
-                if (n != null && n.Count > 0)
+                if (refusedPermissions != null && refusedPermissions.Count > 0)
                 {
                     DependencyService.Resolve<BaseView.IHelper>().ShowDialog("Anwendung wird beendet", "Bitte stimmen sie den benötigten Berechtigungen zu, um die App verwenden zu können.", null, pelsalin.Properties.Resources.btn_OK, (bool result) =>
                     {
