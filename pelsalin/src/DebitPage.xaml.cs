@@ -205,7 +205,7 @@ namespace pelsalin
         }
 
         private static string GetText(string key) {
-            return ((IMarkupExtension<string>)new TextResources { Value = key }).ProvideValue(null);
+            return new TextResources { Value = key }.ProvideValue(null);
         }
 
         private Button CreateKeypadButton(string command, int row, int column) {
