@@ -152,20 +152,20 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
         // Message code 1 asks the service to print the PDF held under the "pdfData" key; ReplyTo
         // routes any answer to the callback thread.
-        var responseMessage = Message.Obtain(null, 1, 0, 0);
-        responseMessage.ReplyTo = _returnChannel;
-        responseMessage.Data = bundle;
+        var printMessage = Message.Obtain(null, 1, 0, 0);
+        printMessage.ReplyTo = _returnChannel;
+        printMessage.Data = bundle;
 
-        _messenger.Send(responseMessage);
+        _messenger.Send(printMessage);
     }
 
 
     const int PAPER_WIDTH_PX = 256;
-    const int PAPER_WIDTH_MILS = 2244; // A920 58mm printer = 2244 mils
     /// <summary>
     /// Page width in mils is 2244, i.e. 2244 / 1000 * 25.4 ≈ 57 mm, matching the 58 mm paper roll;
     /// the page height of 8976 mils is exactly four times that width.
     /// </summary>
+    const int PAPER_WIDTH_MILS = 2244; // A920 58mm printer = 2244 mils
     const char ESC = (char)27;
     const int TEXT_SIZE = 8;
     const char LINEFEED = (char)10;
@@ -213,7 +213,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
 
     internal LinearLayout CreateView(string escReceipt, Context context)
     {
-        LinearLayout l = CreateLayout(context);
+        LinearLayout pageLayout = CreateLayout(context);
         LinearLayout row = CreateRow(context);
 
         // CRLF is folded to a single LF first so that each line break ends exactly one row; a lone
@@ -267,7 +267,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
                     row.AddView(CreateTextView(context));
                 }
 
-                l.AddView(row);
+                pageLayout.AddView(row);
                 row = CreateRow(context);
                 continue;
             }
@@ -319,21 +319,20 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
             }
         }
 
-        return l;
+        return pageLayout;
 
     }
 
     private LinearLayout CreateLayout(Context context)
     {
         var layout = new LinearLayout(context) { Orientation = Orientation.Vertical };
-        var x = layout;
         var lparam = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
         lparam.BottomMargin = 0;
         lparam.TopMargin = 0;
         lparam.MarginStart = 0;
         lparam.LeftMargin = 0;
         lparam.RightMargin = 0;
-        x.LayoutParameters = lparam;
+        layout.LayoutParameters = lparam;
         layout.DividerPadding = 0;
         layout.SetBackgroundColor(Color.White);
         layout.SetPadding(0, 0, 0, 0);
@@ -345,14 +344,13 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     private LinearLayout CreateRow(Context context)
     {
         var layout = new LinearLayout(context) { Orientation = Orientation.Horizontal };
-        var x = layout;
         var lparam = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
         lparam.BottomMargin = 0;
         lparam.TopMargin = 0;
         lparam.MarginStart = 0;
         lparam.LeftMargin = 0;
         lparam.RightMargin = 0;
-        x.LayoutParameters = lparam;
+        layout.LayoutParameters = lparam;
         layout.DividerPadding = 0;
         layout.SetBackgroundColor(Color.White);
         layout.SetPadding(0, 0, 0, 0);
@@ -370,7 +368,7 @@ internal class CCVPrintService : Java.Lang.Object, IServiceConnection, Handler.I
     )
     {
         var textView = new TextView(context);
-        textView.LayoutParameters = new ViewGroup.LayoutParams(-2, -2);
+        textView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
         textView.Text = text;
         textView.SetTypeface(
             Typeface.Monospace,
