@@ -88,18 +88,18 @@ namespace Calletia.Aux
         {
             lock (_guard)
             {
-                Type teP = typeof (T);
+                Type eventType = typeof (T);
 
             
                 if (_useWeakRefs)
                 {
-                    if (_weakRefs.ContainsKey(teP))
-                        _weakRefs[teP].Clear();
+                    if (_weakRefs.ContainsKey(eventType))
+                        _weakRefs[eventType].Clear();
                 }
                 else
                 {
-                    if (_strongRefs.ContainsKey(teP))
-                        _strongRefs[teP].Clear();
+                    if (_strongRefs.ContainsKey(eventType))
+                        _strongRefs[eventType].Clear();
                 }
 
             }
@@ -118,17 +118,17 @@ namespace Calletia.Aux
         {
             lock (_guard)
             {
-                Type tyP = typeof(T);
-                string Src = "Raise<" + tyP.ToString() + ">";
+                Type eventType = typeof(T);
+                string Src = "Raise<" + eventType.ToString() + ">";
 
                 if (_useWeakRefs)
                 {
-                    if (_weakRefs.ContainsKey(tyP))
+                    if (_weakRefs.ContainsKey(eventType))
                     {
                         // The loop runs over a copy, as a handler may subscribe or unsubscribe. A
                         // failing weak handler is cleared in place, not removed;
                         // ClearDeadReferences drops such entries later.
-                        foreach (WeakReference wr in _weakRefs[tyP].ToArray())
+                        foreach (WeakReference wr in _weakRefs[eventType].ToArray())
                             if (wr != null && wr.IsAlive && wr.Target != null)
                             {
                                 try
@@ -150,8 +150,8 @@ namespace Calletia.Aux
                 }
 
                 else
-                if (_strongRefs.ContainsKey(tyP))
-                    foreach (EventHandler<GenericEventArg<T>> eh in _strongRefs[tyP].ToArray())
+                if (_strongRefs.ContainsKey(eventType))
+                    foreach (EventHandler<GenericEventArg<T>> eh in _strongRefs[eventType].ToArray())
                         raise(eh, sender, data, useThreadPool);
 
             }
@@ -219,17 +219,17 @@ namespace Calletia.Aux
 
             lock (_guard)
             {
-                Type tyP = typeof(T);
+                Type eventType = typeof(T);
 
                 if (_useWeakRefs)
                 {
-                    if (!_weakRefs.ContainsKey(tyP))
-                        _weakRefs[tyP] = new List<WeakReference>();
+                    if (!_weakRefs.ContainsKey(eventType))
+                        _weakRefs[eventType] = new List<WeakReference>();
 
                     // Counts dead entries seen while checking for duplicates. More than two
                     // triggers a sweep of all types, which bounds the growth of the lists.
                     int deadCount = 0;
-                    foreach (WeakReference wr in _weakRefs[tyP])
+                    foreach (WeakReference wr in _weakRefs[eventType])
                         if (wr != null && wr.IsAlive)
                         {
                             // An equal delegate already registered is not added twice, so a
@@ -240,20 +240,20 @@ namespace Calletia.Aux
                         else
                             deadCount++;
 
-                    _weakRefs[tyP].Add(new WeakReference(e));
+                    _weakRefs[eventType].Add(new WeakReference(e));
                     List<Object> kept = _kept.GetOrCreateValue(e.Target ?? _guard);
                     if (!kept.Contains(e)) kept.Add(e);
                     if (deadCount > 2) ClearDeadReferences();
                 }
                 else
                 {
-                    if (!_strongRefs.ContainsKey(tyP))
-                        _strongRefs[tyP] = new List<object>();
+                    if (!_strongRefs.ContainsKey(eventType))
+                        _strongRefs[eventType] = new List<object>();
 
                     // Same duplicate rule in strong mode; Equals on delegates compares target and
                     // method.
-                    if (!_strongRefs[tyP].Contains(e))
-                        _strongRefs[tyP].Add(e);
+                    if (!_strongRefs[eventType].Contains(e))
+                        _strongRefs[eventType].Add(e);
                 }
 
             }
@@ -266,8 +266,8 @@ namespace Calletia.Aux
             lock (_guard)
             {
 
-                Type tyP = typeof(T);
-                string Src = "Unsubscribe<" + (tyP != null ? tyP.ToString() : "N") + ">";
+                Type eventType = typeof(T);
+                string Src = "Unsubscribe<" + (eventType != null ? eventType.ToString() : "N") + ">";
                 if (e == null)
                 {
                     onLog(LogLevel.Error, "Handler is null", Src);
@@ -275,7 +275,7 @@ namespace Calletia.Aux
                     return;
                 }
 
-                if (tyP == null)
+                if (eventType == null)
                 {
 
                     onLog(LogLevel.Error, "type is null", Src);
@@ -293,7 +293,7 @@ namespace Calletia.Aux
                     }
                     List<WeakReference> wrList;
 
-                    if (_weakRefs.TryGetValue(tyP, out wrList))
+                    if (_weakRefs.TryGetValue(eventType, out wrList))
                     {
                         if (wrList == null)
                         {
@@ -309,7 +309,7 @@ namespace Calletia.Aux
                         foreach (WeakReference wr in wrList)
                             if (wr == null)
                             {
-                                onLog(LogLevel.Error, "wr " + tyP.Name, Src);
+                                onLog(LogLevel.Error, "wr " + eventType.Name, Src);
                             }
                             else
                             if (!wr.IsAlive || wr.Target == null || e.Equals(wr.Target))
@@ -324,10 +324,10 @@ namespace Calletia.Aux
 
                 }
                 else
-                    if (_strongRefs.ContainsKey(tyP))
+                    if (_strongRefs.ContainsKey(eventType))
 
-                        while (_strongRefs[tyP].Contains(e))
-                            _strongRefs[tyP].Remove(e);
+                        while (_strongRefs[eventType].Contains(e))
+                            _strongRefs[eventType].Remove(e);
 
 
 
@@ -348,17 +348,17 @@ namespace Calletia.Aux
 
                 if (_useWeakRefs)
                 {
-                    foreach (Type tyP in _weakRefs.Keys)
+                    foreach (Type eventType in _weakRefs.Keys)
                     {
                         List<WeakReference> toRemove = new List<WeakReference>();
 
-                        foreach (WeakReference wr in _weakRefs[tyP])
+                        foreach (WeakReference wr in _weakRefs[eventType])
                             if (!wr.IsAlive || wr.Target == null)
                                 toRemove.Add(wr);
 
 
                         foreach (WeakReference wr in toRemove)
-                            if (_weakRefs[tyP].Remove(wr))
+                            if (_weakRefs[eventType].Remove(wr))
                                 removed++;
                     }
                 }
