@@ -80,7 +80,7 @@ namespace App.Tests
         public void TheDevicesShutdownTimeClosesTheAppAfterFinishingTheSession()
         {
             // AutoShutdown looks every 10 s: due within the first 10 s after the login page starts it.
-            using var server = new ServerProcess(data => data.Replace("2000-01-01T23:30:00", DateTime.Now.AddSeconds(10).ToString("2000-01-01THH:mm:ss")));
+            using var server = new ServerProcess(shutdownIn: TimeSpan.FromSeconds(10));
             using var phone = StartedPhone.LoggedIn(server);
 
             Assert.True(SpinWait.SpinUntil(() => phone.Phone.Closed, TimeSpan.FromSeconds(25)));

@@ -119,7 +119,8 @@ namespace App.Tests
     /// <summary>
     /// The server stand-in (stubs/Server) as its own process on a free loopback port with a copy
     /// of its sample data (changed by editData when given); disposing stops it and removes the
-    /// copy.
+    /// copy. The copy moves the sample device's shutdown time (23:30) to shutdownIn from now,
+    /// 12 h unless given, so that no test runs into it.
     /// </summary>
     public sealed class ServerProcess : IDisposable
     {
@@ -132,9 +133,10 @@ namespace App.Tests
         private readonly string _folder = Directory.CreateTempSubdirectory("server").FullName;
         private Process _process;
 
-        public ServerProcess(Func<string, string> editData = null)
+        public ServerProcess(Func<string, string> editData = null, TimeSpan? shutdownIn = null)
         {
-            string data = File.ReadAllText(Path.Combine(Path.GetDirectoryName(_dll), "data.json"));
+            string data = File.ReadAllText(Path.Combine(Path.GetDirectoryName(_dll), "data.json"))
+                .Replace("2000-01-01T23:30:00", DateTime.Now.Add(shutdownIn ?? TimeSpan.FromHours(12)).ToString("2000-01-01THH:mm:ss"));
             File.WriteAllText(Path.Combine(_folder, "data.json"), editData == null ? data : editData(data));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
